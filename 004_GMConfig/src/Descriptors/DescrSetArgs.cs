@@ -1,0 +1,33 @@
+using clipr;
+
+namespace GM.Config.Descriptors
+{
+    /// <summary>
+    /// Id is positional 0 and the file name positional 1, as in "descriptor set 5 dev.json".
+    /// </summary>
+    public class DescrSetArgs
+    {
+        private int r;
+        private string t;
+
+        [PositionalArgument(0, Description = "Instance Id to replace")]
+        public int Id
+        {
+            get { return r; }
+            set { r = value; }
+        }
+
+        [PositionalArgument(1, Description = ".json file with the descriptor")]
+        public string FileName
+        {
+            get { return t; }
+            set { t = value; }
+        }
+
+        [PostParse]
+        public void DoSet()
+        {
+            Program.DescrController.Set(Id, FileName);
+        }
+    }
+}

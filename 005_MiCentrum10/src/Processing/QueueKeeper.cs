@@ -1,0 +1,126 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Mi.Centrum10.Processing
+{
+    /// <summary>
+    /// Pairs purchases with discount records by shop, cash and number, and emits purchases without
+    /// discounts after a timeout.
+    /// </summary>
+    class QueueKeeper
+    {
+        /// <summary>
+        /// Touched only from the poller thread, so not synchronized.
+        /// </summary>
+        Dictionary<string, QueueItem> queue;
+
+        Centrum10Descriptor descriptor;
+
+        Queue purchasesQueue;
+        Queue discountsQueue;
+
+        Action<PurchaseModel, PurchaseModel> chequeAction;
+
+        public QueueKeeper(Centrum10Descriptor descriptor, Queue purchasesQueue, Queue discountsQueue, 
+            Action<PurchaseModel, PurchaseModel> chequeAction)
+        {
+            queue = new Dictionary<string, QueueItem>();
+            this.purchasesQueue = purchasesQueue;
+            this.discountsQueue = discountsQueue;
+            
+            this.chequeAction = chequeAction;
+
+            this.descriptor = descriptor;
+        }
+
+        public void processQueue()
+        {
+            // Purchases go first so a pair arriving in the same tick is matched when discounts
+            // run.
+            processPurchases();
+            processDiscounts();
+
+            cleanupQueue();
+        }
+
+        private void processPurchases()
+        {
+            while (purchasesQueue.Count > 0)
+            { 
+                var purchase = (PurchaseModel) purchasesQueue.Dequeue();
+                var id = IdOf(purchase);
+
+                // A waiting entry here holds discounts; a second purchase with the same id would
+                // instead overwrite the first.
+                if (queue.ContainsKey(id))
+                {
+                    var discounts = queue[id].Discounts;
+                    queue.Remove(id);
+                    chequeAction(purchase, discounts);
+                }
+                else
+                {
+                    queue[id] = new QueueItem()
+                    {
+                        Purchase = purchase
+                    };
+                }
+            }
+        }
+
+        private void processDiscounts()
+        {
+            while (discountsQueue.Count > 0)
+            { 
+                var discounts = (PurchaseModel) discountsQueue.Dequeue();
+                var id = IdOf(discounts);
+
+                if (queue.ContainsKey(id))
+                {
+                    // If the waiting entry is an earlier discount record, the purchase here is
+                    // null.
+                    var purchase = queue[id].Purchase;
+                    queue.Remove(id);
+                    chequeAction(purchase, discounts);
+                }
+                else
+                {
+                    queue[id] = new QueueItem()
+                    {
+                        Discounts = discounts
+                    };
+                }
+            }
+        }
+
+        private void cleanupQueue()
+        {
+            var toRemove = new List<string>();
+
+            foreach (var queueItem in queue)
+            {
+                // Purchases are emitted without discounts once the wait expires, so late discounts
+                // are then kept as orphans.
+                if (queueItem.Value.Purchase != null 
+                    && VelsaRo.SDK.Utils.CurrentTimeMillis() - queueItem.Value.CreationTimestamp > descriptor.WaitForDiscountTimeout)
+                {
+                    chequeAction(queueItem.Value.Purchase, null);
+                    toRemove.Add(queueItem.Key);
+                } 
+                else if (queueItem.Value.Discounts != null 
+                    && VelsaRo.SDK.Utils.CurrentTimeMillis() - queueItem.Value.CreationTimestamp > descriptor.OrphanDiscountTimeout)
+                    toRemove.Add(queueItem.Key);
+            }
+
+            // Removed after the loop because a dictionary cannot change while being enumerated.
+            foreach (var key in toRemove)
+                queue.Remove(key);
+        }
+
+        private string IdOf(PurchaseModel model)
+        {
+            return model.Shop + "_" + model.Cash + "_" + model.Number;
+        }
+    }
+}

@@ -24,9 +24,8 @@ namespace Mi.JsInteractor
             _fileLoader = new JsFileLoader(ctx.Log);
             _jsProgramValidator = new JsProgramValidator(ctx.Log);
 
-            // AllowClr lets scripts use the injected CLR types. CatchClrExceptions turns
-            // exceptions from CLR calls into JavaScript errors that scripts can catch.
-            _engine = new Engine(cfg => cfg.AllowClr().CatchClrExceptions())
+            // AllowClr lets scripts use the injected CLR types.
+            _engine = new Engine(cfg => cfg.AllowClr())
                 .SetValue("descriptor", _descriptor);
             var commonApiInjector = new CommonApiInjector(ctx.Storage, ctx.Log, _engine, _fileLoader);
             var registrationApiInjector = new RegistrationApiInjector(ctx.Register, _engine);
@@ -92,7 +91,7 @@ namespace Mi.JsInteractor
             }
             catch (JavaScriptException ex)
             {
-                Ctx.Log.Error(this, "JsException in " + name + $": ({ex.LineNumber},{ex.Column}) {ex.Message}" + "\n Callstack: " + ex.CallStack);
+                Ctx.Log.Error(this, "JsException in " + name + $": ({ex.LineNumber},{ex.Column}) {ex.Message}" + "\n Callstack: " + ex.StackTrace);
             }
             catch (ArgumentException ex)
             {
@@ -116,7 +115,7 @@ namespace Mi.JsInteractor
             }
             catch (JavaScriptException ex)
             {
-                Ctx.Log.Error(this, $"JsException in run: ({ex.LineNumber},{ex.Column}) {ex.Message}" + "\n Callstack: " + ex.CallStack);
+                Ctx.Log.Error(this, $"JsException in run: ({ex.LineNumber},{ex.Column}) {ex.Message}" + "\n Callstack: " + ex.StackTrace);
             }
             catch (ArgumentException ex)
             {

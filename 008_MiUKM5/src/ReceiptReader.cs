@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using VelsaRo.SDK;
+using VelsaRo.Plugin.RunPosXMLInteractor;
 
 namespace Mi.UKM5
 {

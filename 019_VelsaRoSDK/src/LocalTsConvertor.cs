@@ -11,9 +11,9 @@ namespace VelsaRo.SDK
 
         public LocalTsConvertor(LocatTsConvertValue global, bool local)
         {
-            // Global True always converts, while Inherited defers to the plugin's own flag; any
+            // Global True always converts, while Undefinded defers to the plugin's own flag; any
             // other global value disables conversion.
-            ShouldConvert = (global == LocatTsConvertValue.True) || ((global == LocatTsConvertValue.Inherited) && local);
+            ShouldConvert = (global == LocatTsConvertValue.True) || ((global == LocatTsConvertValue.Undefinded) && local);
         }
 
         /// <summary>

@@ -24,6 +24,12 @@ namespace VelsaRo.SDK
             _warning = log.Warn;
         }
 
+        public Poller(int interval, Action action, ILogger log) : this(interval, action)
+        {
+            _error = log.Error;
+            _warning = log.Warn;
+        }
+
         public Poller(int interval, Action action)
         {
             // Interval is in milliseconds and must be positive.

@@ -31,7 +31,7 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor {
             var categoryResolver = new CategoryResolver();
             // The assortment file lives in an "info" subfolder of the same watched path as the
             // cheques.
-            var assortmentReader = new AssortmentReader(categoryResolver.OnDataReloaded, Path.Combine(Plugin.Ctx.AppConfig.WatchPath, "info\\assortment.xml"));
+            var assortmentReader = new AssortmentReader(categoryResolver.OnDataReloaded, Path.Combine(Plugin.Ctx.AppConfig.WatchPath, "info", "assortment.xml"));
             _chequeReader = new RunPosXMLReader(
                 new ChequeCacheFilter(
                     model => Plugin.Ctx.Events.ChequeCaptured(model), new LastIdsFilter(_config.CacheSize)

@@ -28,7 +28,7 @@ namespace Mi.SuperMag
             // The comparison is case-sensitive. For example, watch path C:\export gives
             // C:\export\data\sellermap.csv.
             var sellermapFilePath = SuperMagDescriptor.DefaultSellermapPath.Equals(sDescriptor.SellermapFilePath)
-                ? $@"{sDescriptor.Interactor.FileInteractor.WatchPath}\data\sellermap.csv"
+                ? Path.Combine(sDescriptor.Interactor.FileInteractor.WatchPath, "data", "sellermap.csv")
                 : sDescriptor.SellermapFilePath;
             _sellerNameLoader = new SellerNameLoader(sellermapFilePath, ctx.Log);
 

@@ -67,7 +67,7 @@ namespace PluginHost
         {
             var descriptor = export.GetDefaultDescriptor();
             if (_settingsFile != null)
-                descriptor = (BaseDescriptor)JsonConvert.DeserializeObject(File.ReadAllText(_settingsFile), descriptor.GetType());
+                JsonConvert.PopulateObject(File.ReadAllText(_settingsFile), descriptor);
             if (descriptor.Interactor != null && descriptor.Interactor.FileInteractor != null)
                 descriptor.Interactor.FileInteractor.WatchPath = WatchPath;
             var extension = (BaseExtension)Activator.CreateInstance(Type.GetType(descriptor.ExtensionTypeString, true), CreateContext(descriptor.ShortName), descriptor);

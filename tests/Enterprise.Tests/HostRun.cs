@@ -22,6 +22,7 @@ namespace Enterprise.Tests
 
         public readonly string Dir = Directory.CreateTempSubdirectory("host").FullName;
         public List<string> Lines = new List<string>();
+        public string Log;
 
         public string File(string name, string text, Encoding encoding = null)
         {
@@ -31,12 +32,21 @@ namespace Enterprise.Tests
             return path;
         }
 
-        public HostRun Run(Assembly assembly, string settings = null)
+        /// <summary>
+        /// Starts the plug-ins, waits (at most 10 s) until they made the expected number of host
+        /// calls, then stops them.
+        /// </summary>
+        public HostRun Run(Assembly assembly, string settings = null, int expectedLines = 0)
         {
             var output = new StringWriter();
-            var host = new Host(Dir, settings, output, TextWriter.Null);
+            var log = new StringWriter();
+            var host = new Host(Dir, settings, output, log);
             host.Start(assembly);
+            var until = DateTime.UtcNow.AddSeconds(10);
+            while (output.ToString().Count(c => c == '\n') < expectedLines && DateTime.UtcNow < until)
+                System.Threading.Thread.Sleep(50);
             host.Stop();
+            Log = log.ToString();
             Lines = output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToList();
             return this;
         }

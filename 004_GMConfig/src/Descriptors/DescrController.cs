@@ -113,7 +113,7 @@ namespace GM.Config.Descriptors
                         // Maps the patched JSON back onto the same concrete type as the stored
                         // descriptor.
                         BaseDescriptor newDescr = (BaseDescriptor) BsonMapper.Global.ToObject(d.GetType(), 
-                                                                                              new BsonDocument( JsonSerializer.Deserialize(newDescrJs) ) ); 
+                                                                                              LiteDB.JsonSerializer.Deserialize(newDescrJs).AsDocument ); 
 
                         // The patch may have changed Id itself, so the target is looked up again.
                         // An id with no record is reported, not inserted.
@@ -164,7 +164,37 @@ namespace GM.Config.Descriptors
 
         public void Set(int id, string fileName)
         {
-            Console.WriteLine("Not implemented yet, sorry!");
+            DbInstanceFactory.Init( AppPaths.DataDirectory );
+            using( var dbMgr = DbInstanceFactory.GetDescriptorDbManager() )
+            {
+                try
+                {
+                    DescriptorDao daoDescr = new DescriptorDao( dbMgr.Db );
+                    var d = daoDescr.FindById(id);
+                    if( d == null )
+                    {
+                        Console.WriteLine( "No instnace with id: " + id );
+                        return;
+                    }
+
+                    var newDescrJs = File.ReadAllText(fileName);
+                    Type expIntType = Type.GetType(d.ExportInterfaceTypeString);
+                    IExtensionExportInterface expIntObj = (IExtensionExportInterface)Activator.CreateInstance(expIntType);
+                    var validErr = expIntObj.ValidateJsonDescriptor(newDescrJs);
+                    if (validErr != null) throw new GmConfigException("Validation failed: "+validErr);
+
+                    // The file's content is mapped onto the stored type and keeps the instance id.
+                    var newDoc = LiteDB.JsonSerializer.Deserialize(newDescrJs).AsDocument;
+                    newDoc["_id"] = id;
+                    BaseDescriptor newDescr = (BaseDescriptor) BsonMapper.Global.ToObject(d.GetType(), newDoc);
+                    daoDescr.Update(newDescr);
+                    Console.WriteLine("Updated!");
+                }
+                catch(LiteDB.LiteException ex) {throw new GmConfigException("LiteDB error: "+ex.Message);}
+                catch(IOException ex)          {throw new GmConfigException("Can't read file: "+ex.Message);}
+                catch(TypeLoadException ex)    {throw new GmConfigException("Can't load plugin: "+ex.Message);}
+                catch(BadImageFormatException ex) {throw new GmConfigException("Can't load plugin: "+ex.Message);}
+            }
         }
 
         public void ListAvailable()

@@ -28,14 +28,14 @@ namespace GM.Config.Descriptors
             set { l = value; }
         }
 
-        [PositionalArgument(0, Description = "JsonPath to update")]
+        [PositionalArgument(1, Description = "JsonPath to update")]
         public string JsonPath
         {
             get { return m; }
             set { m = value; }
         }
 
-        [PositionalArgument(0, Description = "Value for the JsonPath")]
+        [PositionalArgument(2, Description = "Value for the JsonPath")]
         public string Value
         {
             get { return n; }

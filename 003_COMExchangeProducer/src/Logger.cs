@@ -4,8 +4,18 @@ using System.Threading;
 
 namespace COMExchangeProducer
 {
+    public delegate void LogDelegate(object owner, string message);
+
     public static class Logger
     {
+        /// <summary>
+        /// NLog is configured once, before the first message is logged.
+        /// </summary>
+        static Logger()
+        {
+            LogN.Init();
+        }
+
         /// <summary>
         /// owner must not be null, because its type name is read.
         /// </summary>

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// Data/dbf holds two FoxPro tables with memo files (Windows-1251): good.dbf, whose third
+    /// record is deleted, and bad.dbf, whose first record has an empty NAME.
+    /// </summary>
+    public class PriceDbfTests
+    {
+        private static HostRun Run(string table)
+        {
+            var run = new HostRun();
+            foreach (var ext in new[] { ".dbf", ".fpt" })
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "dbf", table + ext), Path.Combine(run.Dir, table + ext));
+            return run.Run(typeof(VelsaRo.Plugin.PriceUpdaterDBF.Plugin).Assembly);
+        }
+
+        [Fact]
+        public void TableGivesResetAndPriceLinePerRecordWithJoinedCategories()
+        {
+            var run = Run("good");
+            Assert.Equal(new[]
+            {
+                "price-category-reset",
+                "price Болт М8 {\"ExtId\":\"1001\",\"Category\":\"Крепёж&&Болты\",\"Price\":\"0\"}",
+                "price Гайка {\"ExtId\":\"1002\",\"Category\":\"Гайки\",\"Price\":\"0\"}",
+                "price Шайба {\"ExtId\":\"1004\",\"Category\":\"Крепёж\",\"Price\":\"0\"}",
+                "completed " + Path.Combine(run.Dir, "good.dbf"),
+                "completed " + Path.Combine(run.Dir, "good.fpt")
+            }, run.Lines);
+        }
+
+        [Fact]
+        public void EmptyNameRenamesTableAndMemo()
+        {
+            var run = Run("bad");
+            Assert.DoesNotContain(run.Lines, l => l.StartsWith("completed"));
+            Assert.True(File.Exists(Path.Combine(run.Dir, "bad.dbf.err")));
+            Assert.True(File.Exists(Path.Combine(run.Dir, "bad.fpt.err")));
+        }
+    }
+}

@@ -34,16 +34,16 @@ namespace Enterprise.Tests
 
         /// <summary>
         /// Starts the plug-ins, waits (at most 10 s) until they made the expected number of host
-        /// calls, then stops them.
+        /// calls and logged logMark, then stops them.
         /// </summary>
-        public HostRun Run(Assembly assembly, string settings = null, int expectedLines = 0)
+        public HostRun Run(Assembly assembly, string settings = null, int expectedLines = 0, string logMark = null)
         {
             var output = new StringWriter();
             var log = new StringWriter();
             var host = new Host(Dir, settings, output, log);
             host.Start(assembly);
             var until = DateTime.UtcNow.AddSeconds(10);
-            while (output.ToString().Count(c => c == '\n') < expectedLines && DateTime.UtcNow < until)
+            while ((output.ToString().Count(c => c == '\n') < expectedLines || logMark != null && !log.ToString().Contains(logMark)) && DateTime.UtcNow < until)
                 System.Threading.Thread.Sleep(50);
             host.Stop();
             Log = log.ToString();

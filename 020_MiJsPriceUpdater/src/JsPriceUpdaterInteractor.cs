@@ -9,7 +9,7 @@ using Jint.Parser.Ast;
 using Jint.Runtime;
 using VelsaRo.SDK.Mi.Context;
 using VelsaRo.SDK.Mi.PluginInterfaces;
-using VelsaRo.SDK.Mi.Utils;
+using VelsaRo.SDK.Mi.Descriptor;
 
 namespace Mi.JsPriceUpdater {
   public class JsPriceUpdaterInteractor : BaseFileInteractor {
@@ -17,6 +17,19 @@ namespace Mi.JsPriceUpdater {
     
     private readonly string _jsFile;
     private readonly string _jsPath;
+
+    public JsPriceUpdaterInteractor(IContext ctx, BaseDescriptor descriptor) : base(ctx, descriptor) {
+      // Scripts live in a js folder beside the assembly; the descriptor names the main one.
+      _jsPath = Path.Combine(AssemblyDirectory, "js");
+      _jsFile = Path.Combine(_jsPath, ((JsPriceUpdaterDescriptor)descriptor).JsFileName);
+      _engine = new Engine(cfg => cfg.AllowClr())
+        .SetValue("logInfo", new Action<string>(JsLog))
+        .SetValue("logWarn", new Action<string>(JsWarn))
+        .SetValue("logError", new Action<string>(JsError))
+        .SetValue("include", new Func<string, bool>(JsInclude))
+        .SetValue("registerPricePosition", new Func<string, Object, bool>(JsRegisterPricePosition))
+        .SetValue("finishFileProcessing", new Action<string>(FinishFileProcessing));
+    }
 
     public override bool Init() {
       if(!base.Init()) return false;

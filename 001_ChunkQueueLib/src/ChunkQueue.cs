@@ -151,7 +151,8 @@ namespace ChunkQueueLib
         private void loadQueue()
         {
             DirectoryInfo di = new DirectoryInfo(BaseDir);
-            di.GetFiles("*.cq").ToList().ForEach(f => _chunksQueue.Add(f.FullName));
+            // Names start with the creation time, so name order is queue order.
+            di.GetFiles("*.cq").OrderBy(f => f.Name, StringComparer.Ordinal).ToList().ForEach(f => _chunksQueue.Add(f.FullName));
         }
 
         private static readonly ILogger Logger = LogFacade.GetLogger("ChunkQueue");

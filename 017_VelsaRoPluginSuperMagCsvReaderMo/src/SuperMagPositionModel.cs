@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Mi.SuperMag.Models;
 
 namespace VelsaRo.Plugin.SuperMagCsvReader.Models
 {

@@ -13,7 +13,7 @@ namespace Enterprise.Tests
     [Collection("Console")]
     public class GMConfigTests
     {
-        private static string Main(params string[] args)
+        private static string RunMain(params string[] args)
         {
             var output = new StringWriter();
             var console = Console.Out;
@@ -31,23 +31,23 @@ namespace Enterprise.Tests
             var plugin = typeof(Mi.UKM5.UKM5Export).Assembly.Location;
             File.Copy(plugin, Path.Combine(AppPaths.PluginsDirectory, Path.GetFileName(plugin)), true);
 
-            var available = Main("descriptor", "list", "available").Split('\n').Single(l => l.Contains("UKM5Interactor"));
-            Assert.Contains("New descriptor id: 1", Main("descriptor", "create", available.Split('\t')[0]));
-            var json = Main("descriptor", "get", "1");
+            var available = RunMain("descriptor", "list", "available").Split('\n').Single(l => l.Contains("UKM5Interactor"));
+            Assert.Contains("New descriptor id: 1", RunMain("descriptor", "create", available.Split('\t')[0]));
+            var json = RunMain("descriptor", "get", "1");
             Assert.Contains("\"Description\": \"UKM5 Interactor\"", json);
 
-            Assert.Contains("\"PollingInterval\": 700", Main("descriptor", "update", "1", "$.Interactor.FileInteractor.PollingInterval", "700", "-t", "int", "-p", "true"));
-            Assert.Contains("Can't find path: $.Nope", Main("descriptor", "update", "1", "$.Nope", "1"));
+            Assert.Contains("\"PollingInterval\": 700", RunMain("descriptor", "update", "1", "$.Interactor.FileInteractor.PollingInterval", "700", "-t", "int", "-p", "true"));
+            Assert.Contains("Can't find path: $.Nope", RunMain("descriptor", "update", "1", "$.Nope", "1"));
 
             var file = Path.Combine(AppPaths.DataDirectory, "set.json");
             File.WriteAllText(file, json.Substring(json.IndexOf('{')).Replace("UKM5 Interactor", "Shop 12").Replace("\"_id\": 1", "\"_id\": 9"));
-            Assert.Contains("Updated!", Main("descriptor", "set", "1", file));
-            Assert.Contains("1 UKM5Interactor Shop 12", Main("descriptor", "list", "instances"));
-            Assert.Contains("No instnace with id: 4", Main("descriptor", "set", "4", file));
+            Assert.Contains("Updated!", RunMain("descriptor", "set", "1", file));
+            Assert.Contains("1 UKM5Interactor Shop 12", RunMain("descriptor", "list", "instances"));
+            Assert.Contains("No instnace with id: 4", RunMain("descriptor", "set", "4", file));
 
-            Assert.Contains("Instnace with id: 1 has been deleted", Main("descriptor", "delete", "1"));
-            Assert.Contains("No instnace with id: 1", Main("descriptor", "delete", "1"));
-            Assert.Contains("Parse error: Bad value for Id: x", Main("descriptor", "get", "x"));
+            Assert.Contains("Instnace with id: 1 has been deleted", RunMain("descriptor", "delete", "1"));
+            Assert.Contains("No instnace with id: 1", RunMain("descriptor", "delete", "1"));
+            Assert.Contains("Parse error: Bad value for Id: x", RunMain("descriptor", "get", "x"));
         }
 
         [Theory]

@@ -91,12 +91,12 @@ namespace Enterprise.Tests
             var dir = Directory.CreateTempSubdirectory().FullName;
             var file = Path.Combine(dir, "a.txt");
             File.WriteAllText(file, "x");
-            var d = new BaseDescriptor { Interactor = new GenericInteractorExt { FileInteractor = new FileInteractorExt { WatchPath = dir, PollingInterval = 100000, GuardInterval = 400 } } };
+            var d = new BaseDescriptor { Interactor = new GenericInteractorExt { FileInteractor = new FileInteractorExt { WatchPath = dir, PollingInterval = 100000, GuardInterval = 1000 } } };
             var interactor = new ListingInteractor(new MokContext(), d);
             Assert.True(interactor.Init());
             interactor.Start();
             Assert.Empty(interactor.Seen);
-            Thread.Sleep(500);
+            Thread.Sleep(1100);
             interactor.Start();
             interactor.Stop();
             Assert.Equal(new[] { file }, interactor.Seen);

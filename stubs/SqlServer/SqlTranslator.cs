@@ -24,6 +24,7 @@ namespace SqlServerStub
         };
 
         private readonly SqliteConnection _db;
+        private HashSet<string> _dateColumns;
 
         /// <summary>
         /// Order of day, month and year in date strings, as SET DATEFORMAT gives it; mdy by default.
@@ -52,7 +53,7 @@ namespace SqlServerStub
             if (top.Success)
                 statement = Top.Replace(statement, "select ", 1) + " LIMIT " + top.Groups[1].Value;
             statement = CastAsDate.Replace(statement, "date(sqlsrv_datetime($1))");
-            var dateColumns = DateColumns();
+            var dateColumns = _dateColumns ?? (_dateColumns = DateColumns());
             return Comparison.Replace(statement, m => dateColumns.Contains(m.Groups[1].Value.Split('.').Last())
                 ? "sqlsrv_datetime(" + m.Groups[1].Value + ") " + m.Groups[2].Value + " sqlsrv_datetime(" + m.Groups[3].Value + ")"
                 : m.Value);
@@ -83,6 +84,9 @@ namespace SqlServerStub
             return ParseDateTime(text).ToString(CanonicalFormat, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The datetime columns of every table and view, read once per connection.
+        /// </summary>
         private HashSet<string> DateColumns()
         {
             var tables = new List<string>();

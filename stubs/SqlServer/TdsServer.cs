@@ -267,7 +267,7 @@ namespace SqlServerStub
                     }
                 }
             }
-            catch (Exception ex) when (ex is SqliteException || ex is FormatException || ex is InvalidOperationException)
+            catch (Exception ex)
             {
                 return Error(ex.Message, rpc);
             }
@@ -328,7 +328,8 @@ namespace SqlServerStub
         private static Kind KindOf(string declared, object sample)
         {
             var type = (declared ?? "").ToLowerInvariant();
-            if (type == "" || type == "integer" && sample is long && ((long)sample > int.MaxValue || (long)sample < int.MinValue))
+            // Without a declared type, or an integer too large for int, the value's own type decides.
+            if (type == "" || (type == "integer" && sample is long && ((long)sample > int.MaxValue || (long)sample < int.MinValue)))
                 type = sample is long ? "bigint" : sample is double ? "float" : "nvarchar";
             if (type.Contains("bigint")) return Kind.BigInt;
             if (type.Contains("int")) return Kind.Int;

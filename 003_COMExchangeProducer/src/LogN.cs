@@ -24,7 +24,7 @@ namespace COMExchangeProducer
                 : Environment.SpecialFolder.ProgramFiles);
 
         private static readonly string ArchiveDirectory =
-            Path.Combine(programFiles, "KKMSuite\\data\\logs\\archive");
+            Path.Combine(programFiles, "KKMSuite", "data", "logs", "archive");
 
         private static readonly int ArchiveFiles = 7;
 
@@ -48,7 +48,7 @@ namespace COMExchangeProducer
             // log file.
             var fileTarget = new FileTarget
             {
-                FileName = Path.Combine(programFiles,"KKMSuite\\data\\logs\\cepl." + Process.GetCurrentProcess().Id + ".log"),
+                FileName = Path.Combine(programFiles, "KKMSuite", "data", "logs", "cepl." + Process.GetCurrentProcess().Id + ".log"),
                 Layout = "${longdate} [${logger}] ${message}"
             };
             config.AddTarget("file", fileTarget);

@@ -47,13 +47,20 @@ namespace COMExchangeProducer
                 Logger.Log(this, "No Suite directory found");
                 throw new COMException("No Suite found", unchecked((int)0x80240006));
             }
+            // .NET runs no finalizers when the process exits, so the clean-up runs then as well.
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => CleanUp();
+        }
+
+        ~FileController()
+        {
+            CleanUp();
         }
 
         /// <summary>
         /// Removes the file that was opened in advance but never received a record, so no empty
         /// file is left in the folder. Errors are swallowed because a finalizer must not throw.
         /// </summary>
-        ~FileController()
+        private void CleanUp()
         {
             if (_currentFS != null)
             {

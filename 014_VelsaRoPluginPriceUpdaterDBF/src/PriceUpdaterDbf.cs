@@ -41,10 +41,10 @@ namespace VelsaRo.Plugin.PriceUpdaterDBF
             var deserializeSuccess = true;
             var validationSuccess = true;
 
-            // Swaps the last three characters for the memo extension, e.g. "C:\in\p.dbf" becomes
-            // "C:\in\p.fpt". This relies on a three-letter extension, which the "*.dbf" watch
-            // filter gives.
-            var dataMemo = fullPath.Substring(0, fullPath.Length - 3) + "fpt";
+            // Swaps the last three characters for the memo extension in the table's letter case, e.g.
+            // "C:\in\p.dbf" becomes "C:\in\p.fpt" and "P.DBF" "P.FPT". This relies on a three-letter
+            // extension, which the "*.dbf" watch filter gives.
+            var dataMemo = fullPath.Substring(0, fullPath.Length - 3) + (fullPath.EndsWith("DBF") ? "FPT" : "fpt");
 
             try
             {

@@ -6,7 +6,8 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// Data/dbf holds two FoxPro tables with memo files (Windows-1251): good.dbf, whose third
-    /// record is deleted, and bad.dbf, whose first record has an empty NAME.
+    /// record is deleted, and bad.dbf, whose first record has an empty NAME. They are copied under
+    /// upper-case names, as FoxPro writes them.
     /// </summary>
     public class PriceDbfTests
     {
@@ -14,7 +15,7 @@ namespace Enterprise.Tests
         {
             var run = new HostRun();
             foreach (var ext in new[] { ".dbf", ".fpt" })
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "dbf", table + ext), Path.Combine(run.Dir, table + ext));
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "dbf", table + ext), Path.Combine(run.Dir, (table + ext).ToUpperInvariant()));
             return run.Run(typeof(VelsaRo.Plugin.PriceUpdaterDBF.Plugin).Assembly);
         }
 
@@ -28,8 +29,8 @@ namespace Enterprise.Tests
                 "price Болт М8 {\"ExtId\":\"1001\",\"Category\":\"Крепёж&&Болты\",\"Price\":\"0\"}",
                 "price Гайка {\"ExtId\":\"1002\",\"Category\":\"Гайки\",\"Price\":\"0\"}",
                 "price Шайба {\"ExtId\":\"1004\",\"Category\":\"Крепёж\",\"Price\":\"0\"}",
-                "completed " + Path.Combine(run.Dir, "good.dbf"),
-                "completed " + Path.Combine(run.Dir, "good.fpt")
+                "completed " + Path.Combine(run.Dir, "GOOD.DBF"),
+                "completed " + Path.Combine(run.Dir, "GOOD.FPT")
             }, run.Lines);
         }
 
@@ -38,8 +39,8 @@ namespace Enterprise.Tests
         {
             var run = Run("bad");
             Assert.DoesNotContain(run.Lines, l => l.StartsWith("completed"));
-            Assert.True(File.Exists(Path.Combine(run.Dir, "bad.dbf.err")));
-            Assert.True(File.Exists(Path.Combine(run.Dir, "bad.fpt.err")));
+            Assert.True(File.Exists(Path.Combine(run.Dir, "BAD.DBF.err")));
+            Assert.True(File.Exists(Path.Combine(run.Dir, "BAD.FPT.err")));
         }
     }
 }

@@ -81,7 +81,8 @@ namespace VelsaRo.SDK.Interactor.Files
         {
             string[] files;
             try {
-                files = Directory.GetFiles(_watchPath, GetWatchFilter());
+                // The filter ignores letter case, as on Windows, so "*.csv" also takes "PRICES.CSV".
+                files = Directory.GetFiles(_watchPath, GetWatchFilter(), new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive });
             } catch(Exception e) {
                 Context.Log.Error(this, "Failed to execute GetFiles: " + e.Message);
                 return null;

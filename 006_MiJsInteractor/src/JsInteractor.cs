@@ -1,5 +1,6 @@
 using System;
 using System.Data.Odbc;
+using System.Reflection;
 using Mi.JsInteractor.ApiInjectors;
 using VelsaRo.SDK;
 using VelsaRo.SDK.Mi.Context;
@@ -93,6 +94,11 @@ namespace Mi.JsInteractor
             {
                 Ctx.Log.Error(this, "JsException in " + name + $": ({ex.LineNumber},{ex.Column}) {ex.Message}" + "\n Callstack: " + ex.StackTrace);
             }
+            catch (TargetInvocationException ex)
+            {
+                // An exception of a .NET call made by the script arrives wrapped.
+                Ctx.Log.Error(this, ex.InnerException.GetType().Name + " in " + name + ": " + ex.InnerException.Message);
+            }
             catch (ArgumentException ex)
             {
                 Ctx.Log.Error(this, "ArgumentException in " + name + ": " + ex.Message);
@@ -109,13 +115,17 @@ namespace Mi.JsInteractor
         {
             try
             {
-                // The return value of run is ignored. Errors of the three types below are logged
+                // The return value of run is ignored. Errors of the four types below are logged
                 // and kept from the poller.
                 _engine.Invoke("run");
             }
             catch (JavaScriptException ex)
             {
                 Ctx.Log.Error(this, $"JsException in run: ({ex.LineNumber},{ex.Column}) {ex.Message}" + "\n Callstack: " + ex.StackTrace);
+            }
+            catch (TargetInvocationException ex)
+            {
+                Ctx.Log.Error(this, ex.InnerException.GetType().Name + " in run: " + ex.InnerException.Message);
             }
             catch (ArgumentException ex)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Jint;
 using Jint.Native;
 using Jint.Parser;
@@ -73,6 +74,9 @@ namespace Mi.JsPriceUpdater {
         return res.AsBoolean();
       } catch (JavaScriptException err) {
         Ctx.Log.Error(this, "JsException in watchFilter: (" + err.LineNumber + "," + err.Column + ") " + err.Message);
+      } catch (TargetInvocationException err) {
+        // An exception of a .NET call made by the script arrives wrapped.
+        Ctx.Log.Error(this, err.InnerException.GetType().Name + " in watchFilter: " + err.InnerException.Message);
       }
       // A script error in watchFilter means the file is not handled.
       return false;
@@ -85,6 +89,8 @@ namespace Mi.JsPriceUpdater {
         _engine.Invoke("processFiles", (object)filesList.ToArray());
       }catch(JavaScriptException err) {
         Ctx.Log.Error(this, "JsException in ProcessFiles: (" + err.LineNumber + "," + err.Column + ") " + err.Message);
+      }catch(TargetInvocationException err) {
+        Ctx.Log.Error(this, err.InnerException.GetType().Name + " in ProcessFiles: " + err.InnerException.Message);
       }catch(ArgumentException err) {
         Ctx.Log.Error(this, "ArgumentException in ProcessFiles: " + err.Message);
       }

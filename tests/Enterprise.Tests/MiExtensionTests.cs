@@ -130,6 +130,12 @@ function run() {
             run.Run(typeof(Mi.JsInteractor.JsInteractor).Assembly, settings);
             Assert.Empty(run.Lines);
             Assert.Contains("Cannot find function: stop", run.Log);
+
+            File.WriteAllText(script, "function init() { new OdbcConnection(descriptor.JsConfig['Odbc']).Open(); return true; } function start() { return true; } function stop() { return true; } function run() {}");
+            settings = run.File("settings.json", "{ \"JsFileName\": \"" + script + "\", \"JsConfig\": { \"Odbc\": \"Driver=SQLite3;Database=" + Path.Combine(run.Dir, "none", "none.db") + "\" } }");
+            run.Run(typeof(Mi.JsInteractor.JsInteractor).Assembly, settings);
+            Assert.Contains("connect failed", run.Log);
+            Assert.Contains("Init of JsInteractor failed", run.Log);
         }
     }
 }

@@ -87,6 +87,8 @@ namespace VelsaRo.SDK.Mi.PluginInterfaces
             try
             {
                 filePaths = Directory.GetFiles(FileInteractorDescr.WatchPath);
+                // Name order, as Windows lists them; a Linux listing has no order.
+                Array.Sort(filePaths, StringComparer.Ordinal);
             }
             catch (Exception ex)
             {

@@ -151,8 +151,9 @@ namespace ChunkQueueLib
         private void loadQueue()
         {
             DirectoryInfo di = new DirectoryInfo(BaseDir);
-            // Names start with the creation time, so name order is queue order.
-            di.GetFiles("*.cq").OrderBy(f => f.Name, StringComparer.Ordinal).ToList().ForEach(f => _chunksQueue.Add(f.FullName));
+            // Names are "<unix milliseconds>.<chunkNo>.cq": ordered by both numbers, they give queue order.
+            di.GetFiles("*.cq").OrderBy(f => long.Parse(f.Name.Split('.')[0])).ThenBy(f => long.Parse(f.Name.Split('.')[1]))
+                .ToList().ForEach(f => _chunksQueue.Add(f.FullName));
         }
 
         private static readonly ILogger Logger = LogFacade.GetLogger("ChunkQueue");

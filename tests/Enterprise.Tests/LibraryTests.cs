@@ -54,16 +54,16 @@ namespace Enterprise.Tests
         public void NewQueueReadsChunksLeftOnDiskAndDeletesCorruptOne()
         {
             var dir = Directory.CreateTempSubdirectory().FullName;
-            using (var queue = new ChunkQueue<Item>(dir, 2, 60000))
-                queue.WriteMultple(new List<Item> { new Item { Id = 1 }, new Item { Id = 2 } });
+            using (var queue = new ChunkQueue<Item>(dir, 1, 60000))
+                foreach (var i in Enumerable.Range(1, 12)) queue.WriteOne(new Item { Id = i });
             var corrupt = Path.Combine(dir, "0.0.cq");
             File.WriteAllBytes(corrupt, new byte[] { 2, 0, 0, 0, 0x0F, 0x00 });
-            using (var queue = new ChunkQueue<Item>(dir, 2, 60000))
+            using (var queue = new ChunkQueue<Item>(dir, 1, 60000))
             {
-                var chunks = Consume(queue, 2);
+                var chunks = Consume(queue, 13);
                 Assert.True(chunks[0].IsEmpty);
                 Assert.False(File.Exists(corrupt));
-                Assert.Equal(new[] { 1, 2 }, chunks[1].Payload.Select(p => p.Id));
+                Assert.Equal(Enumerable.Range(1, 12), chunks.Skip(1).SelectMany(c => c.Payload).Select(p => p.Id));
             }
         }
 

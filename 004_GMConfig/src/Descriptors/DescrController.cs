@@ -185,6 +185,7 @@ namespace GM.Config.Descriptors
 
                     // The file's content is mapped onto the stored type and keeps the instance id.
                     var newDoc = LiteDB.JsonSerializer.Deserialize(newDescrJs).AsDocument;
+                    if (newDoc == null) throw new GmConfigException("The file holds no JSON object: " + fileName);
                     newDoc["_id"] = id;
                     BaseDescriptor newDescr = (BaseDescriptor) BsonMapper.Global.ToObject(d.GetType(), newDoc);
                     daoDescr.Update(newDescr);
@@ -192,6 +193,7 @@ namespace GM.Config.Descriptors
                 }
                 catch(LiteDB.LiteException ex) {throw new GmConfigException("LiteDB error: "+ex.Message);}
                 catch(IOException ex)          {throw new GmConfigException("Can't read file: "+ex.Message);}
+                catch(UnauthorizedAccessException ex) {throw new GmConfigException("Can't read file: "+ex.Message);}
                 catch(TypeLoadException ex)    {throw new GmConfigException("Can't load plugin: "+ex.Message);}
                 catch(BadImageFormatException ex) {throw new GmConfigException("Can't load plugin: "+ex.Message);}
             }

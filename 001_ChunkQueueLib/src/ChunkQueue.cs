@@ -142,7 +142,11 @@ namespace ChunkQueueLib
 
         private void AddChunkToQueue(ProducerChunk<PayloadType> chunk)
         {
-            if (!_chunksQueue.TryAdd(chunk.FileName))
+            bool added;
+            // Dispose may complete adding while a timer tick or a writer is still queueing.
+            try { added = _chunksQueue.TryAdd(chunk.FileName); }
+            catch (InvalidOperationException) { added = false; }
+            if (!added)
             {
                 Logger.Info("Failed to add chunk " + chunk.FileName + " to the queue, it will be loaded on the next start");
             }

@@ -27,9 +27,9 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor
 
         public string CalcId(ChequeModel cheque)
         {
-            // Id is timestamp, amount and position count run together, so distinct cheques sharing
+            // Id is timestamp, amount and position count joined by "_", so distinct cheques sharing
             // all three are treated as duplicates.
-            return cheque.Timestamp + "" + cheque.Amount + "" + cheque.Positions.Count;
+            return cheque.Timestamp + "_" + cheque.Amount + "_" + cheque.Positions.Count;
         }
 
     }

@@ -87,9 +87,9 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor
 
         public override bool TryConvert(ConvertBinder binder, out object result)
         {
-            // Conversion to any enumerable wraps this node in a one-element list, matching the
-            // multi-element case.
-            if (typeof(System.Collections.IEnumerable).IsAssignableFrom(binder.Type))
+            // Conversion to any enumerable but string wraps this node in a one-element list,
+            // matching the multi-element case.
+            if (binder.Type != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(binder.Type))
             {
                 result = new List<DynamicXml> {this};
                 return true;

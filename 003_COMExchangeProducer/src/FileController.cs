@@ -91,17 +91,28 @@ namespace COMExchangeProducer
         {
             GetCurrentFS();
             // Disposing closes the file. Nulling it afterwards makes GetCurrentFS open a fresh
-            // one.
-            using (_currentFS)
+            // one; a model that fails to serialize leaves no partial file behind.
+            try
             {
-                var settings = new XmlWriterSettings { Indent = true, IndentChars = "\t" };
-                var serializer = new DataContractSerializer(typeof(T));
-                using (var writer = XmlWriter.Create(_currentFS, settings))
+                using (_currentFS)
                 {
-                    serializer.WriteObject(writer, model);
+                    var settings = new XmlWriterSettings { Indent = true, IndentChars = "\t" };
+                    var serializer = new DataContractSerializer(typeof(T));
+                    using (var writer = XmlWriter.Create(_currentFS, settings))
+                    {
+                        serializer.WriteObject(writer, model);
+                    }
                 }
             }
-            _currentFS = null;
+            catch (Exception)
+            {
+                File.Delete(_currentFS.Name);
+                throw;
+            }
+            finally
+            {
+                _currentFS = null;
+            }
             // The next file is created right after each write, so its millisecond name reflects
             // this moment, not when the next record arrives.
             GetCurrentFS();

@@ -51,9 +51,9 @@ namespace Mi.Centrum10
 
         public override void ProcessFiles(List<string> filesList)
         {
-            try
+            foreach (string file in filesList)
             {
-                foreach (string file in filesList)
+                try
                 {
                     string filename = Path.GetFileName(file);
 
@@ -89,13 +89,13 @@ namespace Mi.Centrum10
 
 
                     // Reached for empty and unrecognised files as well, so each file is finished
-                    // once; an exception skips this and every later file in the list.
+                    // once; a file that throws is left in place and the next one goes on.
                     FinishFileProcessing(file);
                 }
-            }
-            catch (Exception e)
-            {
-                _ctx.Log.Error(this, "Error while processing file ", e);
+                catch (Exception e)
+                {
+                    _ctx.Log.Error(this, "Error while processing file " + file, e);
+                }
             }
         }
 

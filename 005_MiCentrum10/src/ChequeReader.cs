@@ -38,7 +38,8 @@ namespace Mi.Centrum10
             // marker instead.
             string skip = (_cassirFilter.ShouldDiscardCheque(purchase.UserName, purchase.OperationType))? "&&ignore" : "";
 
-            foreach (var position in purchase.Positions)
+            // A purchase without a positions element gives a cheque without positions.
+            foreach (var position in purchase.Positions ?? new PositionsModel[0])
             {
                 // Must run for every position before GetResult below, which sums and then clears
                 // the counter.

@@ -44,6 +44,7 @@ namespace Mi.Centrum10
         /// Stays at the default value when the begintime attribute is absent, which the cheque
         /// reader treats as missing.
         /// </summary>
+        [XmlIgnore]
         public DateTime BeginTime { get; set; }
 
         [XmlAttribute("saletime")]

@@ -32,9 +32,9 @@ namespace VelsaRo.Plugin.Centrum10ChequeReader
                         foreach (var purchase in report.Purchases)
                         {
                             var positions = new List<ChequePositionsModel>();
-                            // A purchase without a positions element yields a null array and
-                            // throws, dropping the rest of the file.
-                            foreach (var position in purchase.Positions)
+                            // A purchase without a positions element gives a cheque without
+                            // positions.
+                            foreach (var position in purchase.Positions ?? new PositionsModel[0])
                             {
                                 ChequePositionsModel cheqPos;
                                 positions.Add(cheqPos = new ChequePositionsModel(position.GoodsCode, position.Count,

@@ -34,7 +34,7 @@ namespace VelsaRo.Plugin.CommonCSVInteractor
 
         public static string CalcIdForRow(CSVRowModel rm)
         {
-            return GetTimeSeconds(rm.ChequeDateTime) + rm.TradePoint + rm.KassNo + rm.ExtChequeId;
+            return GetTimeSeconds(rm.ChequeDateTime) + "_" + rm.TradePoint + "_" + rm.KassNo + "_" + rm.ExtChequeId;
         }
 
         public static void AddChequeId(string id)

@@ -64,9 +64,8 @@ namespace VelsaRo.Plugin.DKSQLInteractor
 
             var diffA = record["date_check"] as DateTime? ?? default(DateTime);
             var diffB = record["oper_day"] as DateTime? ?? default(DateTime);
-            // Only the seconds component of the difference (0..59, or negative), not total
-            // seconds: 1 min 5 s gives 5.
-            var diff = (diffA - diffB).Seconds;
+            // Whole seconds between the operation day and the cheque: 1 min 5 s gives 65.
+            var diff = (int)(diffA - diffB).TotalSeconds;
             
             cheque.Attributes.Add(new ChequeAttributesModel("procspd", diff.ToString()));
             

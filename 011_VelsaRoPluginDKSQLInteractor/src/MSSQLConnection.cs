@@ -16,26 +16,35 @@ namespace VelsaRo.Plugin.DKSQLInteractor
 
         public MSSQLConnection(PluginConfig config)
         {
-            CheckConnection = new SqlConnection(config.SqlConnectionString);
-            CheckConnection.Open();
+            try
+            {
+                CheckConnection = new SqlConnection(config.SqlConnectionString);
+                CheckConnection.Open();
 
-            PosConnection = new SqlConnection(config.SqlConnectionString);
-            PosConnection.Open();
+                PosConnection = new SqlConnection(config.SqlConnectionString);
+                PosConnection.Open();
 
-            CatConnection = new SqlConnection(config.SqlConnectionString);
-            CatConnection.Open();
+                CatConnection = new SqlConnection(config.SqlConnectionString);
+                CatConnection.Open();
+            }
+            catch (Exception)
+            {
+                // No object reaches the caller to dispose, so the connections opened so far are
+                // closed here.
+                Dispose();
+                throw;
+            }
         }
 
         public void Dispose()
         {
-            // If opening failed in the constructor, this is never reached, and connections already
-            // opened stay open.
-            CheckConnection.Close();
-            CheckConnection.Dispose();
-            PosConnection.Close();
-            PosConnection.Dispose();
-            CatConnection.Close();
-            CatConnection.Dispose();
+            // Also called by the constructor when an open fails, before every connection exists.
+            CheckConnection?.Close();
+            CheckConnection?.Dispose();
+            PosConnection?.Close();
+            PosConnection?.Dispose();
+            CatConnection?.Close();
+            CatConnection?.Dispose();
         }
     }
 }

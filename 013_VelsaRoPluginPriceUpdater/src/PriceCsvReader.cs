@@ -174,11 +174,11 @@ namespace VelsaRo.Plugin.PriceUpdater
 				}
 				isOk = false;
 			}
-			// Only files that parsed without any error are marked complete; failed ones are left
-			// renamed or in place.
+			// Only files that parsed without any error are marked complete and returned; failed
+			// ones are left renamed or in place, and give null.
 			if (isOk)
 				PriceUpdaterPlugin.Ctx.Helper.CompleteChequeProcessing(fullPath);
-			return result;
+			return isOk ? result : null;
 		}
 
 		/// <summary>

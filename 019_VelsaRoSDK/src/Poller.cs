@@ -16,7 +16,7 @@ namespace VelsaRo.SDK
 
         /// <summary>
         /// Requires a non-null log; the two-argument overload leaves the error and warning
-        /// callbacks null.
+        /// callbacks null, and then reports nothing.
         /// </summary>
         public Poller(int interval, Action action, ILog log) : this(interval, action)
         {
@@ -46,7 +46,7 @@ namespace VelsaRo.SDK
             _pollTimer.Enabled = true;
         }
 
-        private void Poll(object sender, ElapsedEventArgs e)
+        internal void Poll(object sender, ElapsedEventArgs e)
         {
             // Atomically claims the running flag; a tick arriving while a pass still runs is
             // skipped rather than queued.
@@ -58,8 +58,8 @@ namespace VelsaRo.SDK
                 }
                 catch (Exception ex)
                 {
-                    _error.Invoke(this, "Exception during poll:" + ex + " " + ex.Message);
-                    _error.Invoke(this, ex.StackTrace);
+                    _error?.Invoke(this, "Exception during poll:" + ex + " " + ex.Message);
+                    _error?.Invoke(this, ex.StackTrace);
                 }
                 finally
                 {
@@ -69,7 +69,7 @@ namespace VelsaRo.SDK
                 }
                 return;
             }
-            _warning.Invoke(this, "Poll called during another task is running, skip poll");
+            _warning?.Invoke(this, "Poll called during another task is running, skip poll");
         }
 
         public void Stop()

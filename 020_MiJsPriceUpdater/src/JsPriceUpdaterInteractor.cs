@@ -118,8 +118,8 @@ namespace Mi.JsPriceUpdater {
         return false;
       }
 
-      // Every value is passed on as its string form.
-      Dictionary<string, string> propsSource = dict.ToDictionary( kv => kv.Key, kv => kv.Value.ToString());
+      // Every value is passed on as its string form; null or undefined as null.
+      Dictionary<string, string> propsSource = dict.ToDictionary( kv => kv.Key, kv => kv.Value?.ToString());
       return Ctx.Register.PricePosition(name, propsSource);
     }
 

@@ -63,7 +63,7 @@ namespace Mi.PriceUpdater
             List<PricePosition> positionsList = null;
             string file = Path.GetFileName(fullPath);
             // Stays true only when every row parsed and no exception escaped; only then is the
-            // finish action called.
+            // finish action called and the list returned.
             bool failedToParse = true;
             bool parsedAlright = true;
             try
@@ -145,7 +145,7 @@ namespace Mi.PriceUpdater
             if(failedToParse)
                 _finishFileProcessingAction(fullPath);
 
-            return positionsList;
+            return failedToParse ? positionsList : null;
         }
 
         /// <summary>

@@ -70,7 +70,11 @@ namespace clipr
         /// <summary>
         /// Stores the value that follows the option.
         /// </summary>
-        Store
+        Store,
+        /// <summary>
+        /// Stores the attribute's Const; the option takes no value.
+        /// </summary>
+        StoreConst
     }
 
     public class ParseException : Exception

@@ -44,6 +44,12 @@ namespace clipr
                     var option = named.FirstOrDefault(p => arg == "-" + p.GetCustomAttribute<NamedArgumentAttribute>().ShortName
                                                            || arg == "--" + p.GetCustomAttribute<NamedArgumentAttribute>().LongName);
                     if (option == null) throw new ParseException("Unknown option: " + arg);
+                    if (option.GetCustomAttribute<NamedArgumentAttribute>().Action == ParseAction.StoreConst)
+                    {
+                        option.SetValue(obj, option.GetCustomAttribute<NamedArgumentAttribute>().Const);
+                        pos++;
+                        continue;
+                    }
                     if (pos + 1 >= args.Length) throw new ParseException("Option " + arg + " needs a value");
                     option.SetValue(obj, Convert(option, args[pos + 1]));
                     pos += 2;

@@ -46,6 +46,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ChequeThatFailsToSerializeLeavesNoFileAndNextIsWritten()
+        {
+            _api.PurchaseOpen(10);
+            _api.PurchaseAddItem("Bread\uD800", 1, 10);
+            Assert.ThrowsAny<ArgumentException>(() => _api.PurchaseClose());
+            _api.PurchaseOpen(20);
+            _api.PurchaseAddItem("Milk", 1, 20);
+            _api.PurchaseClose();
+            Assert.Equal("20", Written().Element("Amount").Value);
+        }
+
+        [Fact]
         public void RefundWritesNegativeAmountAndNonPositiveCounts()
         {
             _api.RefundOpen(50, "r-1");

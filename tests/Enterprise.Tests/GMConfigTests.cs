@@ -36,7 +36,7 @@ namespace Enterprise.Tests
             var json = RunMain("descriptor", "get", "1");
             Assert.Contains("\"Description\": \"UKM5 Interactor\"", json);
 
-            Assert.Contains("\"PollingInterval\": 700", RunMain("descriptor", "update", "1", "$.Interactor.FileInteractor.PollingInterval", "700", "-t", "int", "-p", "true"));
+            Assert.Contains("\"PollingInterval\": 700", RunMain("descriptor", "update", "1", "$.Interactor.FileInteractor.PollingInterval", "700", "-t", "int", "-p"));
             Assert.Contains("Can't find path: $.Nope", RunMain("descriptor", "update", "1", "$.Nope", "1"));
 
             var file = Path.Combine(AppPaths.DataDirectory, "set.json");

@@ -1,7 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Data.Odbc;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Mi.Centrum10;
+using Mi.Centrum10.Models;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -16,6 +21,7 @@ namespace Enterprise.Tests
             var run = new HostRun();
             var settings = run.File("settings.json", "{ " + NoGuard + ", \"WaitForDiscountTimeout\": 1000, \"PromoDiscountTypes\": \"PR1\", " +
                 "\"CountDiscountTypes\": \"T1\", \"DiscardPurchaseIfCassirIn\": \"Blocked\", \"DiscardRefundIfCassirIn\": \"\" }");
+            var bad = run.File("bad.xml", "<purchases><purchase shop='12'");
             var response = "&lt;XMLResponse&gt;&lt;Payments&gt;&lt;PaymentResponse ErrorCode=&quot;0&quot; BonusAmount=&quot;15&quot;/&gt;&lt;/Payments&gt;&lt;/XMLResponse&gt;";
             run.File("purchase_1.xml", @"<purchases count='2'>
   <purchase shop='12' cash='3' number='501' operationType='true' amount='180' discountAmount='20' userName='Anna' saletime='2026-12-14 10:15:00' begintime='2026-12-14 10:14:30'>
@@ -26,20 +32,57 @@ namespace Enterprise.Tests
   <purchase shop='12' cash='3' number='502' operationType='true' amount='50' discountAmount='0' userName='Blocked' saletime='2026-12-14 10:20:00'>
     <positions><position order='1' goodsCode='1002' count='1' amount='50' costWithDiscount='50' departNumber='6'/></positions>
   </purchase>
+  <purchase shop='12' cash='3' number='503' operationType='true' amount='0' discountAmount='0' userName='Anna' saletime='2026-12-14 10:25:00'/>
 </purchases>");
             run.File("discounts_1.xml", @"<purchases count='1'>
   <purchase shop='12' cash='3' number='501' saletime='2026-12-14 10:15:00'>
     <discount positionId='1' goodsCode='1001' amount='20' AdvertActDiscountType='T1' AdvertActExternalCode='PR1'/>
   </purchase>
 </purchases>");
-            var cheques = run.Run(typeof(Mi.Centrum10.ChequeReader).Assembly, settings, 2).Json("cheque");
-            Assert.Equal(2, cheques.Count);
+            var cheques = run.Run(typeof(Mi.Centrum10.ChequeReader).Assembly, settings, 3).Json("cheque");
+            Assert.Equal(3, cheques.Count);
             var paired = cheques[0];
             Assert.Equal("5_PROMO", (string)paired["Positions"][0]["Category"]);
             Assert.Equal("loy_max_bonus=15 with_card=1 with_card=1 dsc/T1=20 procspd=30",
                 string.Join(" ", paired["Attributes"].Select(a => a["Name"] + "=" + a["Value"])));
             Assert.Equal("6&&ignore", (string)cheques[1]["Positions"][0]["Category"]);
-            Assert.Empty(Directory.GetFiles(run.Dir, "*.xml"));
+            Assert.Empty(cheques[2]["Positions"]);
+            Assert.Equal(new[] { bad }, Directory.GetFiles(run.Dir, "*.xml"));
+        }
+
+        [Fact]
+        public void Centrum10RepeatedDiscountRecordsJoinAndRepeatedPurchaseSendsTheEarlierOne()
+        {
+            var purchases = Queue.Synchronized(new Queue());
+            var discounts = Queue.Synchronized(new Queue());
+            var sent = new List<(PurchaseModel Purchase, PurchaseModel Discounts)>();
+            var keeper = Activator.CreateInstance(typeof(ChequeReader).Assembly.GetType("Mi.Centrum10.Processing.QueueKeeper"),
+                new Centrum10Descriptor(), purchases, discounts,
+                new Action<PurchaseModel, PurchaseModel>((p, d) => sent.Add((p, d))));
+            Action tick = () => keeper.GetType().GetMethod("processQueue").Invoke(keeper, null);
+            PurchaseModel Record(int number, double discount = 0) => new PurchaseModel { Shop = "12", Cash = "3", Number = number,
+                Discounts = discount > 0 ? new[] { new DiscountModel { Amount = discount } } : null };
+
+            discounts.Enqueue(Record(501, 20));
+            discounts.Enqueue(Record(501, 5));
+            tick();
+            Assert.Empty(sent);
+            var purchase = Record(501);
+            purchases.Enqueue(purchase);
+            tick();
+            Assert.Same(purchase, sent.Single().Purchase);
+            Assert.Equal(new[] { 20.0, 5.0 }, sent.Single().Discounts.Discounts.Select(d => d.Amount));
+
+            var first = Record(502);
+            var second = Record(502);
+            purchases.Enqueue(first);
+            tick();
+            purchases.Enqueue(second);
+            discounts.Enqueue(Record(502, 7));
+            tick();
+            Assert.Equal(new object[] { purchase, first, second }, sent.Select(s => s.Purchase));
+            Assert.Null(sent[1].Discounts);
+            Assert.Equal(7.0, sent[2].Discounts.Discounts.Single().Amount);
         }
 
         [Fact]

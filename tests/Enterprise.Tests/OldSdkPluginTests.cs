@@ -11,7 +11,7 @@ namespace Enterprise.Tests
         public void RunPosSaleAndRefundWithCategoriesPassedOnce()
         {
             var run = new HostRun();
-            run.File("info/assortment.xml", "<rows><row><code>1001</code><g2name>Bread</g2name></row></rows>");
+            run.File("info/assortment.xml", "<rows><row><g2name>No code</g2name></row><row><code>1001</code><g2name>Bread</g2name><id>7</id></row></rows>");
             run.File("cheques.xml", @"<docs>
   <doc type='sale' ts='141226_101500_1'><totals total='180.00'/><users><user name='Anna'/></users>
     <items><item key='1001' name='Loaf' sum='100.00' discount='10.00' qty='2'/></items><cards><ci card='77'/></cards></doc>
@@ -48,9 +48,10 @@ namespace Enterprise.Tests
         public void RalbeMexSaleAndReturnThenFileCompleted()
         {
             var run = new HostRun();
-            var file = run.File("day.255", RalbeMexCheque("000101", "15050", false) + RalbeMexCheque("000102", "07525", true), Encoding.GetEncoding("cp866"));
+            var file = run.File("day.255", RalbeMexCheque("000101", "15050", false) + RalbeMexCheque("000102", "07525", true) + RalbeMexCheque("000103", "00000", false), Encoding.GetEncoding("cp866"));
             var cheques = run.Run(typeof(VelsaRo.Plugin.RalbeMex.RalbeMex).Assembly).Json("cheque");
-            Assert.Equal(2, cheques.Count);
+            Assert.Equal(3, cheques.Count);
+            Assert.Equal(0.0, (double)cheques[2]["Amount"]);
             Assert.Equal(150.5, (double)cheques[0]["Amount"]);
             Assert.Equal("Молоко", (string)cheques[0]["Positions"][0]["Name"]);
             Assert.Equal(2.0, (double)cheques[0]["Positions"][0]["Count"]);
@@ -69,17 +70,19 @@ namespace Enterprise.Tests
     <positions><position goodsCode='1001' barCode='460001' count='2' amount='200.00' costWithDiscount='180.00' departNumber='5'/></positions>
     <card number='CARD-42'/>
   </purchase>
+  <purchase shop='12' cash='3' number='503' operationType='true' amount='0' discountAmount='0' userName='Petrova' saletime='2026-12-14 10:30:00'/>
   <purchase shop='12' cash='3' number='502' operationType='false' amount='90.00' discountAmount='0' userName='Petrova' saletime='2026-12-14 11:00:00'>
     <positions><position goodsCode='1001' barCode='460001' count='1' amount='90.00' costWithDiscount='90.00' departNumber='5'/></positions>
   </purchase>
 </purchases>");
             var cheques = run.Run(typeof(VelsaRo.Plugin.Centrum10ChequeReader.Centrum10Plugin).Assembly).Json("cheque");
-            Assert.Equal(2, cheques.Count);
+            Assert.Equal(3, cheques.Count);
             Assert.Equal(180.0, (double)cheques[0]["Amount"]);
+            Assert.Empty(cheques[1]["Positions"]);
             Assert.Equal(20.0, (double)cheques[0]["Positions"][0]["Discount"]);
             Assert.Equal("with_card=CARD-42 procspd=60", string.Join(" ", cheques[0]["Attributes"].Select(a => a["Name"] + "=" + a["Value"])));
             Assert.Equal("@0/12/3", (string)cheques[0]["SynthPosExtId"]);
-            Assert.Equal(-90.0, (double)cheques[1]["Amount"]);
+            Assert.Equal(-90.0, (double)cheques[2]["Amount"]);
         }
 
         [Fact]

@@ -55,6 +55,7 @@ insert into Check_pos values (1, 11, 1, 100, 0, 0, 0, 0), (2, 10, 2, 150, 20, 0,
             var cheques = run.Run(typeof(VelsaRo.Plugin.DKSQLInteractor.DKSQLPlugin).Assembly, settings, 2, "Ingnore repeated cheque").Json("cheque");
             Assert.Equal(new[] { "102", "103" }, cheques.Select(c => (string)c["ExtId"]));
             Assert.Equal(180.0, (double)cheques[0]["Amount"]);
+            Assert.Equal("8107", (string)cheques[0]["Attributes"].Single(a => (string)a["Name"] == "procspd")["Value"]);
             Assert.Equal("Bakery|Food", string.Join("|", cheques[0]["Positions"].Select(p => p["Category"])));
             Assert.Equal(130.0, (double)cheques[0]["Positions"][0]["Total"]);
             Assert.Equal(-60.5, (double)cheques[1]["Amount"]);

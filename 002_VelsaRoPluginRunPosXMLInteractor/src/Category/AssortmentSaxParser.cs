@@ -50,30 +50,15 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor.Category
 
                     case States.Row:
                         var c = (char)stream.Read();
-                        if (c == '<')
+                        sb.Append(c);
+                        // The row ends at the first "</row>" in the buffer; any other tag, however
+                        // short, is copied through one character at a time.
+                        if (c == '>' && sb.Length >= 11 && sb.ToString(sb.Length - 6, 6) == "</row>")
                         {
-                            buf.Clear();
-                            // Five characters are taken to match "/row>"; when they are not a
-                            // closing row tag they are copied back verbatim so nested elements
-                            // survive.
-                            stream.Read(carray, 0, 5);
-                            if (buf.Append(carray).ToString().StartsWith("/row>"))
-                            {
-                                _currentState = States.Idle;
-                                sb.Append("</row>");
-                                ParseRow(sb.ToString());
-                                sb.Clear();
-                                sb.Append("<row>");
-                            }
-                            else
-                            {
-                                sb.Append('<');
-                                sb.Append(carray);
-                            }
-                        }
-                        else
-                        {
-                            sb.Append(c);
+                            _currentState = States.Idle;
+                            ParseRow(sb.ToString());
+                            sb.Clear();
+                            sb.Append("<row>");
                         }
                         break;
                 }
@@ -93,6 +78,8 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor.Category
             // Each row needs code and g2name children; a missing one comes back as null from
             // DynamicXml.
             dynamic xmlRow = DynamicXml.Parse(row);
+            // A row without a code is skipped; a null key would abort the whole reload.
+            if (xmlRow.code == null) return;
             var kv = new KeyValuePair<string, string>(xmlRow.code, xmlRow.g2name);
             _onRowAction(kv);
         }

@@ -104,7 +104,7 @@ namespace GM.Config.Descriptors
 
                         // The plugin's export type is created by name so it can validate the
                         // patched JSON.
-                        Type expIntType = Type.GetType(d.ExportInterfaceTypeString);
+                        Type expIntType = Type.GetType(d.ExportInterfaceTypeString) ?? throw new GmConfigException("Can't load plugin: " + d.ExportInterfaceTypeString);
                         IExtensionExportInterface expIntObj = (IExtensionExportInterface)Activator.CreateInstance(expIntType);
                         var validErr = expIntObj.ValidateJsonDescriptor(newDescrJs);
                         // A non-null result rejects the change; nothing has been written yet.
@@ -178,7 +178,7 @@ namespace GM.Config.Descriptors
                     }
 
                     var newDescrJs = File.ReadAllText(fileName);
-                    Type expIntType = Type.GetType(d.ExportInterfaceTypeString);
+                    Type expIntType = Type.GetType(d.ExportInterfaceTypeString) ?? throw new GmConfigException("Can't load plugin: " + d.ExportInterfaceTypeString);
                     IExtensionExportInterface expIntObj = (IExtensionExportInterface)Activator.CreateInstance(expIntType);
                     var validErr = expIntObj.ValidateJsonDescriptor(newDescrJs);
                     if (validErr != null) throw new GmConfigException("Validation failed: "+validErr);

@@ -53,7 +53,7 @@ namespace GM.Config.Descriptors
             set { o = value; }
         }
 
-        [NamedArgument('p', "print", Constraint = NumArgsConstraint.AtLeast, Description = "Print the descriptor after the update", Action = ParseAction.Store, Const = true)]
+        [NamedArgument('p', "print", Constraint = NumArgsConstraint.AtLeast, Description = "Print the descriptor after the update", Action = ParseAction.StoreConst, Const = true)]
         public bool PrintResult
         {
             get { return p; }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Mi.Centrum10.Models;
 
 namespace Mi.Centrum10.Processing
 {
@@ -51,9 +53,9 @@ namespace Mi.Centrum10.Processing
                 var purchase = (PurchaseModel) purchasesQueue.Dequeue();
                 var id = IdOf(purchase);
 
-                // A waiting entry here holds discounts; a second purchase with the same id would
-                // instead overwrite the first.
-                if (queue.ContainsKey(id))
+                // A waiting entry with discounts is paired; an earlier purchase with the same id
+                // still waiting is sent without discounts, as at its timeout, and this one waits.
+                if (queue.ContainsKey(id) && queue[id].Purchase == null)
                 {
                     var discounts = queue[id].Discounts;
                     queue.Remove(id);
@@ -61,6 +63,7 @@ namespace Mi.Centrum10.Processing
                 }
                 else
                 {
+                    if (queue.ContainsKey(id)) chequeAction(queue[id].Purchase, null);
                     queue[id] = new QueueItem()
                     {
                         Purchase = purchase
@@ -76,13 +79,18 @@ namespace Mi.Centrum10.Processing
                 var discounts = (PurchaseModel) discountsQueue.Dequeue();
                 var id = IdOf(discounts);
 
-                if (queue.ContainsKey(id))
+                if (queue.ContainsKey(id) && queue[id].Purchase != null)
                 {
-                    // If the waiting entry is an earlier discount record, the purchase here is
-                    // null.
                     var purchase = queue[id].Purchase;
                     queue.Remove(id);
                     chequeAction(purchase, discounts);
+                }
+                else if (queue.ContainsKey(id))
+                {
+                    // An earlier discount record for the same receipt is still waiting: this
+                    // one's discounts join it.
+                    var waiting = queue[id].Discounts;
+                    waiting.Discounts = (waiting.Discounts ?? new DiscountModel[0]).Concat(discounts.Discounts ?? new DiscountModel[0]).ToArray();
                 }
                 else
                 {

@@ -20,13 +20,13 @@ namespace VelsaRo.Plugin.RalbeMex.Models
 		}
 
 		/// <summary>
-		/// Values carry two implied decimals: "0001250" becomes "00012.50", then "12.5" after
-		/// trimming.
+		/// Values carry two implied decimals: "0001250" becomes "00012.50", which parses as
+		/// 12.5; "0000000" gives 0.
 		/// </summary>
 		public double ParseDouble(string s)
 		{
 			var res = s.Insert(s.Length - 2, ".");
-			return double.Parse(res.Trim(' ', '0'), CultureInfo.InvariantCulture);
+			return double.Parse(res.Trim(' '), CultureInfo.InvariantCulture);
 		}
 
 		public GenericLine Concrete()

@@ -52,8 +52,8 @@ namespace VelsaRo.SDK.Mi.PluginInterfaces
         public override bool Start()
         {
             // Runs one pass at once so files already waiting are handled without a full interval's
-            // delay.
-            InnerProcessFiles();
+            // delay; through the poller, so it never overlaps a pass still running.
+            _poller.Poll(null, null);
             _poller.Start();
             Ctx.Log.Info(this, "File Watcher has been started for directory: " + FileInteractorDescr.WatchPath);
             return true;

@@ -156,7 +156,7 @@ namespace ChunkQueueLib
         {
             DirectoryInfo di = new DirectoryInfo(BaseDir);
             // Names are "<unix milliseconds>.<chunkNo>.cq": ordered by both numbers, they give queue order.
-            di.GetFiles("*.cq").OrderBy(f => long.Parse(f.Name.Split('.')[0])).ThenBy(f => long.Parse(f.Name.Split('.')[1]))
+            di.GetFiles("*" + ProducerChunk<PayloadType>.ChunkFileExt).OrderBy(f => long.Parse(f.Name.Split('.')[0])).ThenBy(f => long.Parse(f.Name.Split('.')[1]))
                 .ToList().ForEach(f => _chunksQueue.Add(f.FullName));
         }
 

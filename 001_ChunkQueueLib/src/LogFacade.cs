@@ -12,7 +12,7 @@ namespace ChunkQueueLib
             GetLogger = o =>
                 {
                     o = o ?? "null";
-                    var tag = o is string ? (string)o : o.GetType().Name;
+                    var tag = o as string ?? o.GetType().Name;
                     return new DefaultLogger(tag);
                 };
 

@@ -6,7 +6,7 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor {
         /// <summary>
         /// Fixed id under which the interactor is registered with the host.
         /// </summary>
-        public const int IneractorId = 104;
+        public const int InteractorId = 104;
         
         /// <summary>
         /// Static so the interactor, created by the host, can reach the context the host assigns to
@@ -28,7 +28,7 @@ namespace VelsaRo.Plugin.RunPosXMLInteractor {
         public bool Start()
         {
             Ctx.RegistrationService.RegisterConfig<PluginConfig>();
-            Ctx.RegistrationService.RegisterInteractor<RunPosXMLInteractor>(IneractorId);
+            Ctx.RegistrationService.RegisterInteractor<RunPosXMLInteractor>(InteractorId);
             return true;
         }
     }

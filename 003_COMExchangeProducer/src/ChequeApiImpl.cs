@@ -50,10 +50,10 @@ namespace COMExchangeProducer
         }
 
         public void ChequeAddItem(string name, double count, double total,
-                                  double discount, string catrgory = "",
+                                  double discount, string category = "",
                                   string sellerName = "")
         {
-            ChequeAddItem(name, count, total, discount, catrgory, sellerName, "");
+            ChequeAddItem(name, count, total, discount, category, sellerName, "");
         }
 
         public void ChequeAddItem(string name, double count, double total,

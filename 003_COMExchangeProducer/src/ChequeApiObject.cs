@@ -40,10 +40,10 @@ namespace COMExchangeProducer
 
         public void ChequeAddItem(string name, double count,
                                   double total, double discount,
-                                  string catrgory, string sellerName)
+                                  string category, string sellerName)
         {
             Logger.Log(this, "ChequeAddItems");
-            _impl.ChequeAddItem(name, count, total, discount, catrgory, sellerName);
+            _impl.ChequeAddItem(name, count, total, discount, category, sellerName);
         }
 
         public void ChequeSetOwner(string name)

@@ -160,19 +160,16 @@ namespace COMExchangeProducer
             while (maxRetry > 0)
             {
                 var path = GenerateFileName();
-                FileStream retVal;
                 try
                 {
                     Logger.Log(this, "Try create new file name is " + path + " retry " + maxRetry);
-                    retVal = new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
-                    return retVal;
+                    return new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
                 }
                 catch (IOException)
                 {
                     Logger.Log(this, "File " + path + "already exists, try create another");
                     maxRetry--;
                     Thread.Sleep(rnd.Next(MAX_COLLISION_WAIT));
-                    continue;
                 }
             }
             throw new COMException("Race condition losed..");

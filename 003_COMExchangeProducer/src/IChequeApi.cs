@@ -12,7 +12,7 @@ namespace COMExchangeProducer
     public interface IChequeApi
     {
         void ChequeOpen(double amount, short currency, double discount, string name, short payment);
-        void ChequeAddItem(string name, double count, double total, double discount, string catrgory = "", string sellerName = "");
+        void ChequeAddItem(string name, double count, double total, double discount, string category = "", string sellerName = "");
         void ChequeSetOwner(string name);
         ushort ChequeClose();
         void ChequeAddAttr(string name, string value);

@@ -9,13 +9,13 @@ namespace GM.Config
     /// </summary>
     public class Args
     {
-        private DescrArgs a;
+        private DescrArgs _descriptor;
 
         [Verb("descriptor")]
-        public DescrArgs Da
+        public DescrArgs Descriptor
         {
-            get { return a; }
-            set { a = value; }
+            get { return _descriptor; }
+            set { _descriptor = value; }
         }
     }
 }

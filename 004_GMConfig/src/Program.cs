@@ -22,7 +22,7 @@ namespace GM.Config
             {
                 Args parsedArgs = CliParser.Parse<Args>(args);
 
-                if( parsedArgs.Da == null )
+                if( parsedArgs.Descriptor == null )
                 {
                     Console.WriteLine("Arguments required, --help for more");
                 }

@@ -10,54 +10,54 @@ namespace GM.Config.Descriptors
     /// </summary>
     public class DescrArgs
     {
-        private DescrCreateArgs b;
-        private DescrDeleteArgs c;
-        private DescrListArgs d;
-        private DescrUpdateArgs e;
-        private DescrGetArgs f;
-        private DescrSetArgs g;
+        private DescrCreateArgs _create;
+        private DescrDeleteArgs _delete;
+        private DescrListArgs _list;
+        private DescrUpdateArgs _update;
+        private DescrGetArgs _get;
+        private DescrSetArgs _set;
 
         [Verb("create", "Create the descriptor instance")]
         public DescrCreateArgs Create
         {
-            get { return b; }
-            set { b = value; }
+            get { return _create; }
+            set { _create = value; }
         }
 
         [Verb("delete", "Delete the descriptor instance")]
         public DescrDeleteArgs Delete
         {
-            get { return c; }
-            set { c = value; }
+            get { return _delete; }
+            set { _delete = value; }
         }
 
         [Verb("list", "List different descriptor objects")]
         public DescrListArgs List
         {
-            get { return d; }
-            set { d = value; }
+            get { return _list; }
+            set { _list = value; }
         }
 
 
         [Verb("update", "Update the descriptor instance")]
         public DescrUpdateArgs Update
         {
-            get { return e; }
-            set { e = value; }
+            get { return _update; }
+            set { _update = value; }
         }
 
         [Verb("get", "Get descriptor's content")]
         public DescrGetArgs Get
         {
-            get { return f; }
-            set { f = value; }
+            get { return _get; }
+            set { _get = value; }
         }
 
         [Verb("set", "Replace the descriptor instance with the content of the file")]
         public DescrSetArgs Set
         {
-            get { return g; }
-            set { g = value; }
+            get { return _set; }
+            set { _set = value; }
         }
 
         /// <summary>

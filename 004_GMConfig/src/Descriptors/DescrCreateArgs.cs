@@ -8,13 +8,13 @@ namespace GM.Config.Descriptors
     /// </summary>
     public class DescrCreateArgs
     {
-        private string h;
+        private string _id;
 
         [PositionalArgument(0, Description = "Type id")]
         public string Id
         {
-            get { return h; }
-            set { h = value; }
+            get { return _id; }
+            set { _id = value; }
         }
       
         [PostParse]

@@ -7,13 +7,13 @@ namespace GM.Config.Descriptors
     /// </summary>
     public class DescrDeleteArgs
     {
-        private int i;
+        private int _id;
 
         [PositionalArgument(0, Description = "Instance Id to delete")]
         public int Id
         {
-            get { return i; }
-            set { i = value; }
+            get { return _id; }
+            set { _id = value; }
         }
 
         [PostParse]

@@ -5,13 +5,13 @@ namespace GM.Config.Descriptors
 {
     public class DescrGetArgs
     {
-        private int q;
+        private int _id;
 
         [PositionalArgument(0, Description = "Instance Id to get")]
         public int Id
         {
-            get { return q; }
-            set { q = value; }
+            get { return _id; }
+            set { _id = value; }
         }
 
         /// <summary>

@@ -8,23 +8,23 @@ namespace GM.Config.Descriptors
     /// </summary>
     public class DescrListArgs
     {
-        private DescrListAvailable j;
+        private DescrListAvailable _available;
 
         [Verb("available", "List available descriptors' types")]
         public DescrListAvailable Available
         {
-            get { return j; }
-            set { j = value; }
+            get { return _available; }
+            set { _available = value; }
         }
 
 
-        private DescrListInstances k;
+        private DescrListInstances _instances;
 
         [Verb("instances", "List existent deacriptor instnaces")]
         public DescrListInstances Instances
         {
-            get { return k; }
-            set { k = value; }
+            get { return _instances; }
+            set { _instances = value; }
         }
     }
 }

@@ -7,21 +7,21 @@ namespace GM.Config.Descriptors
     /// </summary>
     public class DescrSetArgs
     {
-        private int r;
-        private string t;
+        private int _id;
+        private string _fileName;
 
         [PositionalArgument(0, Description = "Instance Id to replace")]
         public int Id
         {
-            get { return r; }
-            set { r = value; }
+            get { return _id; }
+            set { _id = value; }
         }
 
         [PositionalArgument(1, Description = ".json file with the descriptor")]
         public string FileName
         {
-            get { return t; }
-            set { t = value; }
+            get { return _fileName; }
+            set { _fileName = value; }
         }
 
         [PostParse]

@@ -15,31 +15,31 @@ namespace GM.Config.Descriptors
             ValueType = "str";
         }
 
-        private int    l;
-        private string m;
-        private string n;
-        private string o;
-        private bool p;
+        private int    _id;
+        private string _jsonPath;
+        private string _value;
+        private string _valueType;
+        private bool _printResult;
 
         [PositionalArgument(0, Description = "Instance Id to update")]
         public int Id
         {
-            get { return l; }
-            set { l = value; }
+            get { return _id; }
+            set { _id = value; }
         }
 
         [PositionalArgument(1, Description = "JsonPath to update")]
         public string JsonPath
         {
-            get { return m; }
-            set { m = value; }
+            get { return _jsonPath; }
+            set { _jsonPath = value; }
         }
 
         [PositionalArgument(2, Description = "Value for the JsonPath")]
         public string Value
         {
-            get { return n; }
-            set { n = value; }
+            get { return _value; }
+            set { _value = value; }
         }
 
         /// <summary>
@@ -49,15 +49,15 @@ namespace GM.Config.Descriptors
         [NamedArgument('t', "type", Constraint = NumArgsConstraint.AtLeast, Description = "Type of the value (int, float, str, json) str is default", Action = ParseAction.Store, Const = true)]
         public string ValueType
         {
-            get { return o; }
-            set { o = value; }
+            get { return _valueType; }
+            set { _valueType = value; }
         }
 
         [NamedArgument('p', "print", Constraint = NumArgsConstraint.AtLeast, Description = "Print the descriptor after the update", Action = ParseAction.StoreConst, Const = true)]
         public bool PrintResult
         {
-            get { return p; }
-            set { p = value; }
+            get { return _printResult; }
+            set { _printResult = value; }
         }
 
         [PostParse]

@@ -97,7 +97,7 @@ namespace Mi.Centrum10
             ChequeModel cm = new ChequeModel(null, Math.Abs(purchase.Amount) * nPurchase,
                     saleTime, 1, purchase.DiscountAmount, purchase.UserName, 1, uniqueId, cpmList, attrs);
 
-            cm.PosExtId = Convert.ToString(purchase.Shop + "_" + purchase.Cash);
+            cm.PosExtId = purchase.Shop + "_" + purchase.Cash;
             cm.SynthPosExtId = VelsaRo.SDK.SynthPosExtIdBuilder.Get()
                 .SetShopId(purchase.Shop)
                 .SetCashId(purchase.Cash)

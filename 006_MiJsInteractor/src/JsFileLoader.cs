@@ -34,8 +34,7 @@ namespace Mi.JsInteractor
 
             _logger.Info(this, "Loading js file " + path + " , md5 hash is: " + md5);
 
-            var src = Encoding.UTF8.GetString(file);
-            return src;
+            return Encoding.UTF8.GetString(file);
         }
 
         public static string Md5String(byte[] input)
@@ -43,9 +42,7 @@ namespace Mi.JsInteractor
             using (MD5 md5 = MD5.Create())
             {
                 byte[] hash = md5.ComputeHash(input);
-                string hex = BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
-
-                return hex;
+                return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
             }
         }
 

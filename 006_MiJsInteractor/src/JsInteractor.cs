@@ -60,7 +60,7 @@ namespace Mi.JsInteractor
                 return false;
             }
 
-            return InvokeLifeCicleFunctionInJs("init");
+            return InvokeLifeCycleFunctionInJs("init");
         }
 
         public override bool Start()
@@ -68,16 +68,16 @@ namespace Mi.JsInteractor
             // The poller starts before the script's start function, and Stop halts it before
             // calling stop.
             _poller.Start();
-            return InvokeLifeCicleFunctionInJs("start");
+            return InvokeLifeCycleFunctionInJs("start");
         }
 
         public override bool Stop()
         {
             _poller.Stop();
-            return InvokeLifeCicleFunctionInJs("stop");
+            return InvokeLifeCycleFunctionInJs("stop");
         }
 
-        private bool InvokeLifeCicleFunctionInJs(string name)
+        private bool InvokeLifeCycleFunctionInJs(string name)
         {
             try
             {

@@ -77,7 +77,7 @@ namespace VelsaRo.Plugin.RalbeMex
 				_kassNo = tl.KassNo;
 				// The open line gives ddMMyy and this line adds HHmmss, making the 12 characters
 				// parsed on close. Without exactly one total line, ParseExact throws.
-				_dateTimeString += tl.timeString;
+				_dateTimeString += tl.TimeString;
 			}
 		}
 

@@ -8,11 +8,11 @@ namespace VelsaRo.Plugin.RalbeMex
 		/// Static so other classes can reach it. The host must set Context before Start.
 		/// </summary>
 		public static PluginContext Ctx;
-		public const int IneractorId = 106;
+		public const int InteractorId = 106;
 
 		public bool Start()
 		{
-			Ctx.RegistrationService.RegisterInteractor<RalbeMex>(IneractorId);
+			Ctx.RegistrationService.RegisterInteractor<RalbeMex>(InteractorId);
 			return true;
 		}
 

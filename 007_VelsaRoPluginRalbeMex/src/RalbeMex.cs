@@ -24,7 +24,7 @@ namespace VelsaRo.Plugin.RalbeMex
 			{
 				Plugin.Ctx.Log.Info(this, "Start parsing file: " +  f.Name);
 				// Number of the line being parsed, reported if parsing throws.
-				var l = 1;
+				var lineNumber = 1;
 				try
 				{
 					using (var reader = new StreamReader(f.Path,Encoding.GetEncoding("cp866")))
@@ -32,7 +32,7 @@ namespace VelsaRo.Plugin.RalbeMex
 						while (!reader.EndOfStream)
 						{
 							lp.ParseLine(reader.ReadLine());
-							l++;
+							lineNumber++;
 						}
 					}
 					// Reached only when the whole file is read without an exception.
@@ -40,7 +40,7 @@ namespace VelsaRo.Plugin.RalbeMex
 				}
 				catch (Exception e)
 				{
-					Plugin.Ctx.Log.Warn(this, "Exception duiring file process " + f.Name + " line " + l + " " + e.Message + " " +
+					Plugin.Ctx.Log.Warn(this, "Exception duiring file process " + f.Name + " line " + lineNumber + " " + e.Message + " " +
 					              e.StackTrace);
 				}
 

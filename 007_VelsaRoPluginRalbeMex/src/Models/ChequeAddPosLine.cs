@@ -9,7 +9,7 @@ namespace VelsaRo.Plugin.RalbeMex.Models
 		/// </summary>
 		public ChequeAddPosLine(GenericLine genericLine) : base(genericLine)
 		{
-			Sum = ParseDouble(Line.Substring(43 + 8, 10));
+			Sum = ParseDouble(Line.Substring(51, 10));
 			Amount = ParseDouble(Line.Substring(32, 7));
 			// The return sign sits just before the amount field.
 			Return = (Line[31] == '-');

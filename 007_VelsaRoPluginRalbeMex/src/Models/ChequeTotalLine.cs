@@ -9,11 +9,11 @@ namespace VelsaRo.Plugin.RalbeMex.Models
 		{
 			Sum = ParseDouble(Line.Substring(20, 11));
 			KassNo = Line.Substring(76, 8).Trim();
-			timeString = Line.Substring(98, 6).Trim();
+			TimeString = Line.Substring(98, 6).Trim();
 		}
 
 		public double Sum { get; private set; }
 		public string KassNo { get; private set; }
-		public string timeString { get; private set; }
+		public string TimeString { get; private set; }
 	}
 }

@@ -45,9 +45,8 @@ namespace Mi.UKM5
             // Each item element becomes one position; its article doubles as the external id.
             foreach (var item in root.item)
             {
-                var it = new ChequePositionsModel(item.article, double.Parse(item.quantity, CultureInfo.InvariantCulture), double.Parse(item.total, CultureInfo.InvariantCulture), 0, null)
-                {ExtId = item.article, Seller = item.sellerName};
-                items.Add(it);
+                items.Add(new ChequePositionsModel(item.article, double.Parse(item.quantity, CultureInfo.InvariantCulture), double.Parse(item.total, CultureInfo.InvariantCulture), 0, null)
+                {ExtId = item.article, Seller = item.sellerName});
             }
 
             // "procspd" holds close minus open timestamp, e.g. 100 and 160 give "60".

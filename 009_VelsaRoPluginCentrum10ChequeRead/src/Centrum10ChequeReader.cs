@@ -36,8 +36,7 @@ namespace VelsaRo.Plugin.Centrum10ChequeReader
                             // positions.
                             foreach (var position in purchase.Positions ?? new PositionsModel[0])
                             {
-                                ChequePositionsModel cheqPos;
-                                positions.Add(cheqPos = new ChequePositionsModel(position.GoodsCode, position.Count,
+                                positions.Add(new ChequePositionsModel(position.GoodsCode, position.Count,
                                     position.Amount,
                                     position.Amount - position.CostWithDiscount, position.DepartNumber)
                                 {
@@ -68,7 +67,7 @@ namespace VelsaRo.Plugin.Centrum10ChequeReader
                             int type = purchase.OperationType ? 1 : -1;
                             var cheq = new ChequeModel(null, Math.Abs(purchase.Amount) * type, saleTimestamp, 1,
                                 purchase.DiscountAmount, purchase.UserName, 1, nativeId, positions, attributes);
-                            cheq.PosExtId = Convert.ToString(purchase.Shop+"_"+purchase.Cash);
+                            cheq.PosExtId = purchase.Shop+"_"+purchase.Cash;
                             cheq.SynthPosExtId = SynthPosExtIdBuilder.Get()
                                 .SetShopId(purchase.Shop).SetCashId(purchase.Cash).Build();
                             RegisterChequeWithLocalTs(cheq);

@@ -25,9 +25,9 @@ namespace VelsaRo.Plugin.CommonCSVInteractor
         private List<ChequePositionsModel> _currentPosList;
         private CSVRowModel _currentRowModel;
 
-        public ChequeBuilder(ChequeListenerDelegate d)
+        public ChequeBuilder(ChequeListenerDelegate chequeListener)
         {
-            _chequeListener = d;
+            _chequeListener = chequeListener;
         }
 
         /// <summary>
@@ -53,18 +53,18 @@ namespace VelsaRo.Plugin.CommonCSVInteractor
                     // We could change the Id, now we send all collected data as cheque, and start to collect new
                     if (_currentId != "")
                     {
-                        RepotCheque();
+                        ReportCheque();
                     }
                     _currentId = ChequeFilter.CalcIdForRow(rowModel);
                     _currentPosList = new List<ChequePositionsModel>();
                     _currentDiscount = 0;
                     _currentSum = 0;
                     // The first row of each group supplies the cheque-level fields used in
-                    // RepotCheque.
+                    // ReportCheque.
                     _currentRowModel = rowModel;
                 }
                 // Amount is negated when Operation is not 1, while position Sum and Discount keep
-                // their sign; the cheque total is negated separately in RepotCheque.
+                // their sign; the cheque total is negated separately in ReportCheque.
                 var chp = new ChequePositionsModel(
                     rowModel.GoodName,
                     rowModel.Amount*(rowModel.Operation == 1 ? 1d : -1d),
@@ -74,24 +74,23 @@ namespace VelsaRo.Plugin.CommonCSVInteractor
                 );
                 chp.Seller = rowModel.Seller;
                 chp.ExtId = rowModel.GoodId;
-                var position = chp;
                 _currentSum += rowModel.Sum;
                 _currentDiscount += rowModel.Discount;
                 Debug.Assert(_currentPosList != null, "currentPosList != null");
-                _currentPosList.Add(position);
+                _currentPosList.Add(chp);
             }
             // An empty input reports nothing and returns 0.
             if (_currentPosList != null && _currentPosList.Count > 0)
             {
                 // we have collected the last cheque, may be it's the only one
-                RepotCheque();
+                ReportCheque();
             }
 
             Plugin.Ctx.Log.Info(this, "Cheques processed: " + _chequesProcessed);
             return _chequesProcessed;
         }
 
-        private void RepotCheque()
+        private void ReportCheque()
         {
             // A duplicate is not sent but is still counted below.
             if (!ChequeFilter.IsInLastIds(_currentId))

@@ -4,7 +4,7 @@ namespace VelsaRo.Plugin.CommonCSVInteractor
 {
     public class Plugin : IMirilorPlugin
     {
-        public const int IneractorId = 103;
+        public const int InteractorId = 103;
 
         /// <summary>
         /// The host must set Context before calling Start, which reads Ctx.
@@ -25,7 +25,7 @@ namespace VelsaRo.Plugin.CommonCSVInteractor
         public bool Start()
         {
             Ctx.RegistrationService.RegisterConfig<PluginConfig>();
-            Ctx.RegistrationService.RegisterInteractor<CommonCSVFileInteractor>(IneractorId);
+            Ctx.RegistrationService.RegisterInteractor<CommonCSVFileInteractor>(InteractorId);
             return true;
         }
     }

@@ -35,12 +35,12 @@ namespace VelsaRo.Plugin.DKSQLInteractor
         {
             // Reset per run so the logged count covers only this poll.
             _chequesProcessed = 0;
-            _source.GetHeads(OnHeadReaded, _dateTimeStore.StartDateTime);
+            _source.GetHeads(OnHeadRead, _dateTimeStore.StartDateTime);
             DKSQLPlugin.Ctx.Log.Info(this, "Cheques processed: " + _chequesProcessed);            
         }
 
 
-        private void OnHeadReaded(IDataRecord record)
+        private void OnHeadRead(IDataRecord record)
         {
             // A null or non-long id_check becomes 0.
             var chequeId = record["id_check"] as long? ?? default(long);
@@ -62,10 +62,10 @@ namespace VelsaRo.Plugin.DKSQLInteractor
             
             cheque.SynthPosExtId = SDK.SynthPosExtIdBuilder.Get().SetCashId(record["name_device"] as string).Build();
 
-            var diffA = record["date_check"] as DateTime? ?? default(DateTime);
-            var diffB = record["oper_day"] as DateTime? ?? default(DateTime);
+            var checkDate = record["date_check"] as DateTime? ?? default(DateTime);
+            var operDay = record["oper_day"] as DateTime? ?? default(DateTime);
             // Whole seconds between the operation day and the cheque: 1 min 5 s gives 65.
-            var diff = (int)(diffA - diffB).TotalSeconds;
+            var diff = (int)(checkDate - operDay).TotalSeconds;
             
             cheque.Attributes.Add(new ChequeAttributesModel("procspd", diff.ToString()));
             

@@ -5,7 +5,7 @@ namespace VelsaRo.Plugin.DKSQLInteractor
 {
     public class DKSQLPlugin : IMirilorPlugin
     {
-        public const int INERACTOR_ID = 101;
+        public const int INTERACTOR_ID = 101;
 
         /// <summary>
         /// Static so the other classes can reach the host context without being handed it.
@@ -25,7 +25,7 @@ namespace VelsaRo.Plugin.DKSQLInteractor
         public bool Start()
         {
             Ctx.RegistrationService.RegisterConfig<PluginConfig>();
-            Ctx.RegistrationService.RegisterInteractor<DKSQLInteractor>(INERACTOR_ID);
+            Ctx.RegistrationService.RegisterInteractor<DKSQLInteractor>(INTERACTOR_ID);
 
             return true;
         }

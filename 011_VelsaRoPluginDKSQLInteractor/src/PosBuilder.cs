@@ -22,11 +22,11 @@ namespace VelsaRo.Plugin.DKSQLInteractor
 
         public void Build()
         {
-            _source.GetPos(_chequeId, OnPosReaded);
+            _source.GetPos(_chequeId, OnPosRead);
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "RedundantCast")]
-        public void OnPosReaded(IDataRecord record)
+        public void OnPosRead(IDataRecord record)
         {
             // quant may come back as double or float; anything else, including null, becomes 0.
             var quant = record["quant"] as double? ?? record["quant"] as float? ?? (float)0;
@@ -36,17 +36,17 @@ namespace VelsaRo.Plugin.DKSQLInteractor
             var fullAmount = Math.Round(amount - disc, 2);
 
             // A non-int id_good becomes 0, which then finds no group.
-            var id_good = record["id_good"] as int? ?? 0;
+            var goodId = record["id_good"] as int? ?? 0;
 
             string category = "";
             // With no matching group the category stays empty.
-            _source.GetGroups(id_good, r => { category = r["GroupName"] as string ?? ""; });
+            _source.GetGroups(goodId, r => { category = r["GroupName"] as string ?? ""; });
 
             // The position gets the net amount, with its discount passed separately.
-            var positions = new ChequePositionsModel(record["name_good"] as string, quant, fullAmount, disc, category);
-            positions.ExtId = record["articul"] as string ?? "";
+            var position = new ChequePositionsModel(record["name_good"] as string, quant, fullAmount, disc, category);
+            position.ExtId = record["articul"] as string ?? "";
 
-            _cheque.Positions.Add(positions);
+            _cheque.Positions.Add(position);
         }
 
         

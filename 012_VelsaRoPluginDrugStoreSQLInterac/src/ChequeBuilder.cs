@@ -76,7 +76,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
 
             };
 
-            _source.GetHeadsToFetch(OnRowReaded, _dateTimeStore.StartDateTime);
+            _source.GetHeadsToFetch(OnRowRead, _dateTimeStore.StartDateTime);
 
             ReportChequeIfExist();
 
@@ -105,7 +105,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
                 }
             };
 
-            _source.GetHeadsToRevise(OnRowReaded, _reviseDataStore.GetDateFromFile(file));
+            _source.GetHeadsToRevise(OnRowRead, _reviseDataStore.GetDateFromFile(file));
 
             ReportChequeIfExist();
 
@@ -118,7 +118,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
         /// Rows must arrive ordered by till and cheque number: a new till+number pair closes the
         /// previous cheque and opens a new one.
         /// </summary>
-        private void OnRowReaded(IDataRecord record)
+        private void OnRowRead(IDataRecord record)
         {
             if (_stopParse)
             {
@@ -166,7 +166,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
                 _currentKassCheque = nKassCheck;
                 // Re-enters with the same row so that its line item goes into the cheque just
                 // opened.
-                OnRowReaded(record);
+                OnRowRead(record);
             }
             else
             {

@@ -14,7 +14,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
         /// Only the last ten ids are remembered, enough to cover rows re-read at the saved start
         /// time.
         /// </summary>
-        public const int LastIdsFiletrSize = 10;
+        public const int LastIdsFilterSize = 10;
 
         /// <summary>
         /// Static, so polls are serialized across all instances of this interactor in the process.
@@ -42,7 +42,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
 
             _startDateTimeStore = new StartDateTimeStore(SdtFileName);
             _reviseDataStore = new ReviseDataStore(DrugStroeSQLPlugin.Ctx.AppConfig.DataDir);
-            _lastIdsFilter = new LastIdsFilter(LastIdsFiletrSize);
+            _lastIdsFilter = new LastIdsFilter(LastIdsFilterSize);
 
             // The interval is in milliseconds; the default 600000 is ten minutes.
             _pollTimer = new System.Timers.Timer(_config.PollInterval);

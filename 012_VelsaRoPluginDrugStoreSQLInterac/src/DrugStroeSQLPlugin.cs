@@ -4,7 +4,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
 {
     class DrugStroeSQLPlugin : IMirilorPlugin
     {
-        public const int INERACTOR_ID = 102;
+        public const int INTERACTOR_ID = 102;
 
         /// <summary>
         /// Static so the other classes of the plugin reach the host context without passing it
@@ -29,7 +29,7 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
             // The config type is registered before the interactor, since Init reads it through the
             // registration service.
             Ctx.RegistrationService.RegisterConfig<PluginConfig>();
-            Ctx.RegistrationService.RegisterInteractor<DrugStoreSQLInteractor>(INERACTOR_ID);
+            Ctx.RegistrationService.RegisterInteractor<DrugStoreSQLInteractor>(INTERACTOR_ID);
             return true;
         }
 

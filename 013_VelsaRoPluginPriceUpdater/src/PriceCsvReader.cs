@@ -130,7 +130,7 @@ namespace VelsaRo.Plugin.PriceUpdater
 
 						try
 						{
-							checkCorrectDataset(dict);
+							CheckCorrectDataset(dict);
 						}
 						catch (ValidationException ex)
 						{
@@ -185,7 +185,7 @@ namespace VelsaRo.Plugin.PriceUpdater
 		/// Функция описывает контракт корректоного .csv файла с ценами. Что в нем должно быть, какие названия полей и значения.
 		/// </summary>
 		/// <param name="checkDict">Словарь с полями считанной строки из .csv файла</param>
-		private void checkCorrectDataset(Dictionary<FieldNames, String> checkDict)
+		private void CheckCorrectDataset(Dictionary<FieldNames, String> checkDict)
 		{
 			String name;
 			checkDict.TryGetValue(FieldNames.Name, out name);
@@ -260,7 +260,6 @@ namespace VelsaRo.Plugin.PriceUpdater
 				strReader.TextFieldType = FieldType.Delimited;
 				strReader.SetDelimiters(",");
 				strReader.HasFieldsEnclosedInQuotes = true;
-				strReader.TextFieldType = FieldType.Delimited;
 				strReader.TrimWhiteSpace = true;
 				return strReader.ReadFields();
 			}

@@ -11,7 +11,7 @@ namespace VelsaRo.Plugin.PriceUpdater
 		/// Static so interactors created by the host can reach the context; it must be set before
 		/// Start and before any PriceCsvReader is constructed, since its config field reads it.
 		/// </summary>
-		public static VelsaRo.SDK.PluginContext Ctx;
+		public static PluginContext Ctx;
 
 		/// <summary>
 		/// Контекст плагина.

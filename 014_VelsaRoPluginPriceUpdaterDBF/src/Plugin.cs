@@ -2,7 +2,7 @@ namespace VelsaRo.Plugin.PriceUpdaterDBF
 {
     using VelsaRo.SDK;
 
-    public class Plugin : SDK.IMirilorPlugin
+    public class Plugin : IMirilorPlugin
     {
         /// <summary>
         /// Static so that interactors reach the host context. It must be set through Context before

@@ -25,7 +25,6 @@ namespace VelsaRo.Plugin.PriceUpdaterDBF
                 if (!parseRes)
                 {
                     Plugin.Ctx.Log.WarnFormat(this, "Parse failed for file: {0}", file.Path);
-                    continue;
                 }
             }
         }
@@ -99,7 +98,7 @@ namespace VelsaRo.Plugin.PriceUpdaterDBF
                         {
                             // Validation may also write into the dictionary. It adds Price "0" and
                             // may replace an empty category with "*".
-                            checkCorrectDataset(oneRowDict);
+                            CheckCorrectDataset(oneRowDict);
                         }
                         catch (ValidationException e)
                         {
@@ -169,7 +168,7 @@ namespace VelsaRo.Plugin.PriceUpdaterDBF
         /// в случае, если где-то накосячено.
         /// </summary>
         /// <param name="oneRowDict">входной словарь</param>
-        private void checkCorrectDataset(Dictionary<FieldNames, string> oneRowDict)
+        private void CheckCorrectDataset(Dictionary<FieldNames, string> oneRowDict)
         {
             // Name
             string nameValue;

@@ -32,16 +32,16 @@ namespace VelsaRo.Plugin.ShtrihMiniposInteractor.Models {
 
         public TransactionAddPosition(TransactionModel tm) : base(tm)
         {
-            Code = this.SplitedString[7].Trim();
-            Name = this.SplitedString.Length > 13 ? this.SplitedString[17].Trim() : "";
-            Barcode = this.SplitedString.Length > 13 ? this.SplitedString[18].Trim() : "";
+            Code = this.SplitString[7].Trim();
+            Name = this.SplitString.Length > 13 ? this.SplitString[17].Trim() : "";
+            Barcode = this.SplitString.Length > 13 ? this.SplitString[18].Trim() : "";
             // Invariant culture makes "." the decimal separator whatever the machine locale. Text
             // that is not a number throws FormatException.
-            Amount = Double.Parse(this.SplitedString[10], CultureInfo.InvariantCulture);
-            RawSum = Double.Parse(this.SplitedString[11], CultureInfo.InvariantCulture);
+            Amount = Double.Parse(this.SplitString[10], CultureInfo.InvariantCulture);
+            RawSum = Double.Parse(this.SplitString[11], CultureInfo.InvariantCulture);
             // Records of 13 fields or fewer carry no discounted sum, so it falls back to the sum
             // before discounts.
-            CleanSum = this.SplitedString.Length > 13 ? Double.Parse(this.SplitedString[15], CultureInfo.InvariantCulture) : RawSum;
+            CleanSum = this.SplitString.Length > 13 ? Double.Parse(this.SplitString[15], CultureInfo.InvariantCulture) : RawSum;
         }
     }
 }

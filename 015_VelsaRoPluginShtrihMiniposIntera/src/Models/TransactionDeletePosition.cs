@@ -31,16 +31,16 @@ namespace VelsaRo.Plugin.ShtrihMiniposInteractor.Models {
 
         public TransactionDeletePosition(TransactionModel tm) : base(tm)
         {
-            Code = this.SplitedString[7].Trim();
+            Code = this.SplitString[7].Trim();
             // Records of 13 fields or fewer have no name or barcode, so both are left as empty
             // strings.
-            Name = this.SplitedString.Length > 13 ? this.SplitedString[17].Trim() : "";
-            Barcode = this.SplitedString.Length > 13 ? this.SplitedString[18].Trim() : "";
-            Amount = Double.Parse(this.SplitedString[10], CultureInfo.InvariantCulture);
-            RawSum = Double.Parse(this.SplitedString[11], CultureInfo.InvariantCulture);
+            Name = this.SplitString.Length > 13 ? this.SplitString[17].Trim() : "";
+            Barcode = this.SplitString.Length > 13 ? this.SplitString[18].Trim() : "";
+            Amount = Double.Parse(this.SplitString[10], CultureInfo.InvariantCulture);
+            RawSum = Double.Parse(this.SplitString[11], CultureInfo.InvariantCulture);
             // Without the longer record format no discount is known, so the sum after discounts
             // equals the raw sum.
-            CleanSum = this.SplitedString.Length > 13 ? Double.Parse(this.SplitedString[15], CultureInfo.InvariantCulture) : RawSum;
+            CleanSum = this.SplitString.Length > 13 ? Double.Parse(this.SplitString[15], CultureInfo.InvariantCulture) : RawSum;
         }
     }
 }

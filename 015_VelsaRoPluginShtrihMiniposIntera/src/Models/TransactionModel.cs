@@ -5,16 +5,16 @@ namespace VelsaRo.Plugin.ShtrihMiniposInteractor.Models {
     /// </summary>
     public class TransactionModel
     {
-        public string[] SplitedString { get; private set; }
+        public string[] SplitString { get; private set; }
 
-        public TransactionModel(string[] splitedString)
+        public TransactionModel(string[] splitString)
         {
-            SplitedString = splitedString;
+            SplitString = splitString;
         }
 
         public TransactionModel(TransactionModel tm)
         {
-            SplitedString = tm.SplitedString;
+            SplitString = tm.SplitString;
         }
     }
 }

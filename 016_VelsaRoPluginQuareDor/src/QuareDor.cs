@@ -78,14 +78,13 @@ namespace VelsaRo.Plugin.QuareDor
                                                     InternalInteractorContext.Instance.GetPromoCounter().AddDiscount(pos.Id.ToString(), discount.Type.ToString(), discount.Sum);
                                                 }
                                             }
-                                            var p = new ChequePositionsModel(
+                                            posModels.Add(new ChequePositionsModel(
                                                 pos.GoodsName,
                                                 pos.Quantity,
                                                 pos.Sum,
                                                 pos.DiscountSum,
                                                 pos.DepartamentNumber + promoSuffix + discardSuffix
-                                                ) { Seller = resolvedSeller == "" ? pos.SalesMan : resolvedSeller, ExtId = pos.Code, Barcode = pos.Barcode };
-                                            posModels.Add(p);
+                                                ) { Seller = resolvedSeller == "" ? pos.SalesMan : resolvedSeller, ExtId = pos.Code, Barcode = pos.Barcode });
                                         }
                                         var ts = MeldeRoPlugin.Ctx.Helper.ConvertTimestamp(head.DateClose);
                                         // The processing time is the close time minus the open

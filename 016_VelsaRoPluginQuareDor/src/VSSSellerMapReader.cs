@@ -31,38 +31,38 @@ namespace VelsaRo.Plugin.QuareDor
                 {
                     try
                     {
-                        var nmap = new Dictionary<string, string>();
+                        var newMap = new Dictionary<string, string>();
                         while (!sr.EndOfStream)
                         {
-                            var l = sr.ReadLine();
-                            if (l != null)
+                            var line = sr.ReadLine();
+                            if (line != null)
                             {
-                                var splittedL = l.Split(new[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
+                                var fields = line.Split(new[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
 
                                 // Empty fields are removed before counting, so a line such as
                                 // "12;;3" has only two fields and is rejected.
-                                if (splittedL.Length < 3)
+                                if (fields.Length < 3)
                                 {
-                                    MeldeRoPlugin.Ctx.Log.Error(this, "Bad sellermap entry " + l);
+                                    MeldeRoPlugin.Ctx.Log.Error(this, "Bad sellermap entry " + line);
                                     continue;
                                 }
-                                var shopId = splittedL[0].Trim();
-                                var cassa = splittedL[2].Trim();
-                                var fio = splittedL[1].Trim();
+                                var shopId = fields[0].Trim();
+                                var cassa = fields[2].Trim();
+                                var fio = fields[1].Trim();
 
                                 // A single-digit cassa is padded to two digits, so shop "12" with
                                 // cassa "3" gives the key "1203". When a key appears twice, the
                                 // later line wins.
                                 var key = shopId + (cassa.Length == 1 ? "0" + cassa : cassa);
-                                nmap[key] = fio;
+                                newMap[key] = fio;
                             }
                         }
-                        MeldeRoPlugin.Ctx.Log.InfoFormat(this, "Sellermap readed, {0} entrys", nmap.Count);
-                        _map = nmap;
+                        MeldeRoPlugin.Ctx.Log.InfoFormat(this, "Sellermap readed, {0} entrys", newMap.Count);
+                        _map = newMap;
                     }
-                    catch (System.Exception e1)
+                    catch (System.Exception e)
                     {
-                        MeldeRoPlugin.Ctx.Log.Error(this, "Can't load sellermap " + e1.Message);
+                        MeldeRoPlugin.Ctx.Log.Error(this, "Can't load sellermap " + e.Message);
 
                     }
                 }

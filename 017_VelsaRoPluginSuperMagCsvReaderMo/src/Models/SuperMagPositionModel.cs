@@ -6,7 +6,7 @@ namespace VelsaRo.Plugin.SuperMagCsvReader.Models
 {
     public class SuperMagPositionModel : BaseSuperMagModel
     {
-        #region Properteis
+        #region Properties
         
         public string Name {
             get; private set;

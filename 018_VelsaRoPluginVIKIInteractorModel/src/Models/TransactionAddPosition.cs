@@ -28,14 +28,14 @@ namespace VelsaRo.Plugin.VIKIInteractor.Models {
 		}
 
 		public TransactionAddPosition(TransactionModel tm) : base(tm) {
-			Code		= SplitedString[7].Trim();
-			Name		= SplitedString.Length > 13 ? SplitedString[17].Trim() : "";
-			Barcode		= SplitedString.Length > 13 ? SplitedString[18].Trim() : "";
+			Code		= SplitString[7].Trim();
+			Name		= SplitString.Length > 13 ? SplitString[17].Trim() : "";
+			Barcode		= SplitString.Length > 13 ? SplitString[18].Trim() : "";
 			// Invariant culture parses "2.5" as 2.5 even where the machine uses a decimal comma.
-			Amount		= double.Parse(SplitedString[10], CultureInfo.InvariantCulture);
-			RawSum		= double.Parse(SplitedString[11], CultureInfo.InvariantCulture);
+			Amount		= double.Parse(SplitString[10], CultureInfo.InvariantCulture);
+			RawSum		= double.Parse(SplitString[11], CultureInfo.InvariantCulture);
 			// Records of 13 fields or fewer carry no discounted sum, so it equals RawSum.
-			CleanSum	= SplitedString.Length > 13 ? double.Parse(SplitedString[15], CultureInfo.InvariantCulture) : RawSum;
+			CleanSum	= SplitString.Length > 13 ? double.Parse(SplitString[15], CultureInfo.InvariantCulture) : RawSum;
 		}
 	}
 }

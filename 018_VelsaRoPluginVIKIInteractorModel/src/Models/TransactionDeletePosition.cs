@@ -27,16 +27,16 @@ namespace VelsaRo.Plugin.VIKIInteractor.Models {
 			private set;
 		}
 		public TransactionDeletePosition(TransactionModel tm) : base(tm) {
-			Code		= SplitedString[7].Trim();
-			Name		= SplitedString.Length > 13 ? SplitedString[17].Trim() : "";
-			Barcode		= SplitedString.Length > 13 ? SplitedString[18].Trim() : "";
+			Code		= SplitString[7].Trim();
+			Name		= SplitString.Length > 13 ? SplitString[17].Trim() : "";
+			Barcode		= SplitString.Length > 13 ? SplitString[18].Trim() : "";
 			// Parsing with invariant culture expects a dot as decimal separator; malformed text
 			// throws.
-			Amount		= double.Parse(SplitedString[10], CultureInfo.InvariantCulture);
-			RawSum		= double.Parse(SplitedString[11], CultureInfo.InvariantCulture);
+			Amount		= double.Parse(SplitString[10], CultureInfo.InvariantCulture);
+			RawSum		= double.Parse(SplitString[11], CultureInfo.InvariantCulture);
 			// Short records of 13 fields or fewer fall back to the undiscounted sum and empty name
 			// and barcode.
-			CleanSum	= SplitedString.Length > 13 ? double.Parse(SplitedString[15], CultureInfo.InvariantCulture) : RawSum;
+			CleanSum	= SplitString.Length > 13 ? double.Parse(SplitString[15], CultureInfo.InvariantCulture) : RawSum;
 		}
 	}
 }

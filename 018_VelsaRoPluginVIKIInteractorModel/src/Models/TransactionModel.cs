@@ -4,17 +4,17 @@ namespace VelsaRo.Plugin.VIKIInteractor.Models {
 	/// their fields by index.
 	/// </summary>
 	public class TransactionModel {
-		public string[] SplitedString {
+		public string[] SplitString {
 			get;
 			private set;
 		}
 
-		public TransactionModel(string[] splitedString) {
-			SplitedString = splitedString;
+		public TransactionModel(string[] splitString) {
+			SplitString = splitString;
 		}
 
 		public TransactionModel(TransactionModel tm) {
-			SplitedString = tm.SplitedString;
+			SplitString = tm.SplitString;
 		}
 	}
 }

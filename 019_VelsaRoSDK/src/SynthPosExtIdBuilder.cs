@@ -36,8 +36,7 @@ namespace VelsaRo.SDK
 
         public static SynthPosExtIdBuilder Get()
         {
-            var builder = new SynthPosExtIdBuilder();
-            return builder;
+            return new SynthPosExtIdBuilder();
         }
     }
 }

@@ -90,8 +90,7 @@ namespace VelsaRo.SDK.Interactor.Files
             // Files younger than FileReadDelay milliseconds are left for a later pass so a writer
             // can finish; zero turns the age check off. Example: with a delay of 2000, a file
             // created 1500 ms ago is skipped this pass.
-            var filesList = files.Where(fp => (FileReadDelay == 0) || ((DateTime.UtcNow - File.GetCreationTimeUtc(fp)).TotalMilliseconds >= FileReadDelay)).Select(fp => new BaseChequeFileInfo(fp)).ToList();
-            return filesList;
+            return files.Where(fp => (FileReadDelay == 0) || ((DateTime.UtcNow - File.GetCreationTimeUtc(fp)).TotalMilliseconds >= FileReadDelay)).Select(fp => new BaseChequeFileInfo(fp)).ToList();
         }
 
         /// <summary>

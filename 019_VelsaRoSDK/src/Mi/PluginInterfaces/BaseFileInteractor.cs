@@ -71,14 +71,14 @@ namespace VelsaRo.SDK.Mi.PluginInterfaces
         /// </summary>
         private void InnerProcessFiles()
         {
-            List<string> filesz = CreateList();
+            List<string> filesList = CreateList();
             // Null means the folder listing failed; an empty list still reaches ProcessFiles.
-            if (filesz == null)
+            if (filesList == null)
             {
                 Ctx.Log.Info(this, "No files to precess - skip poll");
                 return;
             }
-            ProcessFiles(filesz);
+            ProcessFiles(filesList);
         }
 
         private List<string> CreateList()

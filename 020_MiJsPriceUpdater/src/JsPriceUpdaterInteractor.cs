@@ -39,12 +39,12 @@ namespace Mi.JsPriceUpdater {
         String jsCode = File.ReadAllText(_jsFile);
         //test for necessarry js methods;
         JavaScriptParser parser = new JavaScriptParser();
-        var d = parser.Parse(jsCode);
+        var program = parser.Parse(jsCode);
         List<string> requiredMethods = new List<string>(){ "init", "processFiles", "watchFilter"};
         foreach (var funcName in requiredMethods) {
           // Only function declarations count, so a function assigned to a variable fails this
           // check even though the script would define it.
-          if (d.FunctionDeclarations.All(x => x.Id.Name != funcName)) {
+          if (program.FunctionDeclarations.All(x => x.Id.Name != funcName)) {
             Ctx.Log.Error(this, "Cannot find function: " + funcName);
             return false;
           }
@@ -100,10 +100,10 @@ namespace Mi.JsPriceUpdater {
     public bool JsInclude(String path) {
       path = path.Replace("..", "");
       try {
-        String s = File.ReadAllText(Path.Combine(_jsPath, path));
+        String jsCode = File.ReadAllText(Path.Combine(_jsPath, path));
         // Included code runs in the same engine, so its declarations become globals shared with
         // the main script.
-        _engine.Execute(s);
+        _engine.Execute(jsCode);
       }catch(Exception err) {
         Ctx.Log.Error(this, "JS Include error: " + err.Message);
         return false;
@@ -125,7 +125,7 @@ namespace Mi.JsPriceUpdater {
 
     public static string AssemblyDirectory {
       get {
-        string codeBase = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
+        string codeBase = Assembly.GetExecutingAssembly().CodeBase;
         UriBuilder uri = new UriBuilder(codeBase);
         // CodeBase is a file URI; unescaping turns sequences such as %20 back into path
         // characters.

@@ -13,7 +13,7 @@ namespace Enterprise.Tests
         {
             var repo = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "Enterprise.sln"))) repo = Path.GetDirectoryName(repo);
-            var script = Path.Combine(repo, "020_MiJsPriceUpdater", "js", "example.js");
+            var script = Path.Combine(repo, "Mi.JsPriceUpdater", "js", "example.js");
             var run = new HostRun();
             var settings = run.File("settings.json", "{ " + NoGuard + ", \"JsFileName\": \"" + script + "\" }");
             var prices = run.File("prices.csv", "Loaf,Bread,45.50,1001\nCheese,Dairy,160\n");

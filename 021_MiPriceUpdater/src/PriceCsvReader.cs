@@ -64,7 +64,7 @@ namespace Mi.PriceUpdater
             string file = Path.GetFileName(fullPath);
             // Stays true only when every row parsed and no exception escaped; only then is the
             // finish action called and the list returned.
-            bool failedToParse = true;
+            bool accepted = true;
             bool parsedAlright = true;
             try
             {
@@ -76,14 +76,14 @@ namespace Mi.PriceUpdater
                     var lineCounter = 0;
                     while (!textFieldParser.EndOfData)
                     {
-                        string[] chopped = null;
+                        string[] fields = null;
                         string line = null;
                         try
                         {
                             line = textFieldParser.ReadLine();
                             // Counted before splitting, so warnings give 1-based line numbers.
                             lineCounter ++;
-                            chopped = ParseHelper(line);
+                            fields = ParseHelper(line);
                         }
                         catch (MalformedLineException ex)
                         {
@@ -92,7 +92,7 @@ namespace Mi.PriceUpdater
                         }
                         // Also reached after a malformed line, or on a blank line, where
                         // ReadFields yields null.
-                        if (chopped == null || chopped.Length < 3)
+                        if (fields == null || fields.Length < 3)
                         {
                             _log.Warn(this, "Too few fields:" + line);
                             continue;
@@ -101,9 +101,9 @@ namespace Mi.PriceUpdater
                         {
                             // "Tea,Drinks,1.50,42" gives Name "Tea", Category "Drinks", Price
                             // "1.50" and ExtId "42"; fields after the fourth are ignored.
-                            var priceItem = new PricePosition {Name = chopped[0], Category = chopped[1], Price = chopped[2] };
-                            if (chopped.Length > 3)
-                                priceItem.ExtId = chopped[3];
+                            var priceItem = new PricePosition {Name = fields[0], Category = fields[1], Price = fields[2] };
+                            if (fields.Length > 3)
+                                priceItem.ExtId = fields[3];
                             positionsList.Add(priceItem);
                         }
                         catch (ValidationException ex)
@@ -117,13 +117,13 @@ namespace Mi.PriceUpdater
             catch (IOException ex)
             {
                 _log.Warn(this, string.Format("(IOException) Failed to deserialize price from file: {0}, reason: {1}", file, ex.Message));
-                failedToParse = false;
+                accepted = false;
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
                 _log.Warn(this, string.Format("(Exception) Failed to deserialize price from file: {0}, reason: {1}", file, ex.Message));
-                failedToParse = false;
+                accepted = false;
             }
 
             if (!parsedAlright)
@@ -139,13 +139,13 @@ namespace Mi.PriceUpdater
                 {
                     _log.Warn(this, "And failed to rename him because of " + ex.Message);
                 }
-                failedToParse = false;
+                accepted = false;
             }
 
-            if(failedToParse)
+            if(accepted)
                 _finishFileProcessingAction(fullPath);
 
-            return failedToParse ? positionsList : null;
+            return accepted ? positionsList : null;
         }
 
         /// <summary>
@@ -154,15 +154,14 @@ namespace Mi.PriceUpdater
         /// </summary>
         private string[] ParseHelper(string line)
         {
-            using(var textTokenizer = new MemoryStream(Encoding.UTF8.GetBytes(line)))
-            using (var tp = new TextFieldParser(textTokenizer))
+            using(var stream = new MemoryStream(Encoding.UTF8.GetBytes(line)))
+            using (var parser = new TextFieldParser(stream))
             {
-                tp.TextFieldType = FieldType.Delimited;
-                tp.SetDelimiters(_descr.Delimitter);
-                tp.HasFieldsEnclosedInQuotes = true;
-                tp.TextFieldType = FieldType.Delimited;
-                tp.TrimWhiteSpace = true;
-                return tp.ReadFields();
+                parser.TextFieldType = FieldType.Delimited;
+                parser.SetDelimiters(_descr.Delimitter);
+                parser.HasFieldsEnclosedInQuotes = true;
+                parser.TrimWhiteSpace = true;
+                return parser.ReadFields();
             }
         }
     }

@@ -16,11 +16,11 @@ namespace Mi.PriceUpdater
         /// <summary>
         /// Passed to SetDelimiters as the only field separator.
         /// </summary>
-        private string delimetter;
+        private string delimiter;
         /// <summary>
         /// Basic delimeter in csv
         /// </summary>
-        public string Delimitter { get => delimetter; set => delimetter = value; }
+        public string Delimitter { get => delimiter; set => delimiter = value; }
 
         private int priceUpdaterVer;
         /// <summary>
@@ -31,7 +31,7 @@ namespace Mi.PriceUpdater
         public PriceUpdaterDescriptor()
         {
             Interactor = new GenericInteractorExt();
-            (Interactor as GenericInteractorExt).FileInteractor = new FileInteractorExt();
+            Interactor.FileInteractor = new FileInteractorExt();
             // By default each non-empty file clears the price categories before its positions are
             // registered.
             PriceCategoryReset = true;

@@ -56,7 +56,7 @@ namespace Mi.SuperMag
                     _ctx.Log.Warn(this, $"Failed to parse cheque: {path}");
                     continue;
                 }
-                _ctx.Log.Info(this, $"Cheque detected: {System.IO.Path.GetFileName(path)}");
+                _ctx.Log.Info(this, $"Cheque detected: {Path.GetFileName(path)}");
                 // Position sums are passed as parsed; only the cheque total is negated for
                 // returns.
                 var positions = cheque.ChequePositions
@@ -123,13 +123,13 @@ namespace Mi.SuperMag
                 }
             } catch (IOException ioe)
             {
-                this._ctx.Log.Warn(this,
+                _ctx.Log.Warn(this,
                     $"(IOException) Failed to deserialize cheque from file: {fileName}, reason: " + ioe.Message);
                 success = false;
             }
             catch (Exception e)
             {
-                this._ctx.Log.Warn(this, $"(Exception) Failed to deserialize cheque from file: {fileName}, reason: " + e.Message);
+                _ctx.Log.Warn(this, $"(Exception) Failed to deserialize cheque from file: {fileName}, reason: " + e.Message);
                 success = false;
             }
 
@@ -148,7 +148,7 @@ namespace Mi.SuperMag
                     }
                     catch (Exception e)
                     {
-                        this._ctx.Log.Warn(this, "And failed to rename him because of " + e.Message);
+                        _ctx.Log.Warn(this, "And failed to rename him because of " + e.Message);
                     }
                 }
             }

@@ -83,27 +83,27 @@ namespace Mi.SuperMag.Sellermap
         public String Resolve(String cashierId)
         {
             // cashierId must not be null.
-            var s = cashierId.Trim();
-            var ok = _dict.TryGetValue(s, out var name);
-            if (!ok)
+            var trimmedId = cashierId.Trim();
+            var found = _dict.TryGetValue(trimmedId, out var name);
+            if (!found)
             {
-                _log.Info(this, $"Cant't find name for index {s}");
+                _log.Info(this, $"Cant't find name for index {trimmedId}");
 
                 //Не нашли в словаре
-                if (!this.IsInNoneReload(s))
+                if (!this.IsInNoneReload(trimmedId))
                 {
                     //Если идентификатора нет в списке исключений, пробуем обновить карту сотрудников
-                    _log.Info(this, $"Index {s} is not in NoneReload, try to reload");
+                    _log.Info(this, $"Index {trimmedId} is not in NoneReload, try to reload");
                     // A synchronous reload of the map file; the caller waits for it. Each unknown
                     // id triggers this once until it leaves the list.
                     this.ReloadAction();
 
                     //Проверяем еще раз
-                    ok = _dict.TryGetValue(s, out name);
-                    if (!ok)
+                    found = _dict.TryGetValue(trimmedId, out name);
+                    if (!found)
                     {
-                        _log.Info(this, $"Cant't find name for index {s} after update, add to NoneReload");
-                        AddToNoneReload(s);
+                        _log.Info(this, $"Cant't find name for index {trimmedId} after update, add to NoneReload");
+                        AddToNoneReload(trimmedId);
                     }
                 }
 

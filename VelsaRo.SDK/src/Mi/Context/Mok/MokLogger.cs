@@ -27,9 +27,7 @@ namespace VelsaRo.SDK.Mi.Context.Mok
         {
             // A string passed as clazz is used as the name itself; any other object gives its type
             // name, and a null clazz throws here.
-            var s = (clazz as String);
-            var name = (s != null) ? s : clazz.GetType().Name;
-            return name;
+            return clazz as String ?? clazz.GetType().Name;
         }
     }
 }

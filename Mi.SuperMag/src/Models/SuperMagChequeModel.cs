@@ -64,9 +64,9 @@ namespace Mi.SuperMag.Models
 
             var posnolist = new HashSet<int>();
 
-            foreach (var chequepostion in strings)
+            foreach (var positionRow in strings)
             {
-                var pos = new SuperMagPositionModel(chequepostion, sellerResolveFunc);
+                var pos = new SuperMagPositionModel(positionRow, sellerResolveFunc);
 
                 if (!posnolist.Contains(pos.PosNo))
                 {

@@ -12,7 +12,7 @@ namespace Mi.Centrum10
         [XmlAttribute("count")]
         public int Count;
 
-        [System.Xml.Serialization.XmlElement("purchase", IsNullable = false)]
+        [XmlElement("purchase", IsNullable = false)]
         public PurchaseModel[] Purchases;
     }
 }

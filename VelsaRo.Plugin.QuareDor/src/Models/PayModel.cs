@@ -12,19 +12,19 @@ namespace VelsaRo.Plugin.QuareDor.Models
         [XmlAttribute("DOCTYPE")]
         public string Type;
         [XmlAttribute("DOCNUMBER")]
-        public string Name;
+        public string Number;
         [XmlAttribute("DOCSUMM")]
         public double Sum;
         [XmlAttribute("PAYTYPE")]
-        public int Percent;
+        public int PayType;
         private static readonly string DateFormat = "dd.MM.yyyy HH:mm:ss";
         /// <summary>
-        /// Date itself is not serialized; the DOCDATE text reaches it through ProxyDateStart.
+        /// Date itself is not serialized; the DOCDATE text reaches it through ProxyDate.
         /// </summary>
         [XmlIgnore]
         public DateTime Date { get; set; }
         [XmlAttribute("DOCDATE")]
-        public string ProxyDateStart
+        public string ProxyDate
         {
             get
             {

@@ -36,8 +36,8 @@ namespace VelsaRo.Plugin.DrugStoreSQLInteractor
         public void StoreId(String id)
         {
             // The file is chosen by the processing date, not the cheque date.
-            var fdt = GetFileNameForDate(DateTime.Now); // имя ревиз файла
-            var fullName = FullPath(fdt); // формируем полное имя
+            var fileName = GetFileNameForDate(DateTime.Now); // имя ревиз файла
+            var fullName = FullPath(fileName); // формируем полное имя
             try
             {
                 using (var sw = new StreamWriter(fullName, true))
